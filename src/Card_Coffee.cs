@@ -120,7 +120,7 @@ public class Card_Coffee : ICardAction
 
         // The animation is queued after the heals are applied, so state is already final when the
         // effect plays.
-        MainGameplayController.Instance.EnqueueSequentialAnimation(Coffee(charactersPositionsOfFriends.ToArray(), charactersPositionReferencesVitality));
+        MainGameplayController.Instance.EnqueueSequentialAnimation(Coffee(charactersPositionsOfFriends.ToArray(), charactersPositionReferencesVitality.Where(r => r.FactionSystemReference.Faction == this.playerController.Faction).ToArray()));
     }
 
     /// <summary>
@@ -146,8 +146,7 @@ public class Card_Coffee : ICardAction
         
         yield return new WaitForSeconds(animDuration / 2);
         
-        // Plays the hurt animation on every character reference passed in, enemies included, since
-        // the full array is handed over rather than only friends.
+        // Plays the hurt animation on every character reference passed in: only the healed allies.
         for (int i = 0; i < unitReferences.Length; i++)
         {
             unitReferences[i].WelbevexCharacterController.FinalHurtAnimation();

@@ -22,12 +22,9 @@ public class Card_CurryRice : ICardAction
 
     public int StaminaCost => card_cost;
     public GridHighlightType MainHighlight => GridHighlightType.Ally;
-    /// <summary>
-    /// Zero selections while MandatorySelectionCount is 1; the two are left as they stand.
-    /// </summary>
     public int SelectionCount => 0;
 
-    public int MandatorySelectionCount => 1;
+    public int MandatorySelectionCount => 0;
 
     public string ActionName => "PlayCard_CurryRice";
     public void Setup(FusionGameplayPlayerController playerController)

@@ -102,6 +102,8 @@ public partial class FusionGameplayPlayerController : NetworkBehaviour, IFaction
         // every list change.
         if (HasStateAuthority)
         {
+            // An empty slot holds -1, so every hand position starts empty.
+            for (int i = 0; i < PlayerCardHandPositions.Length; i++) PlayerCardHandPositions.Set(i, -1);
             UpdatePlayerFromBuffs();
             OnBuffListChanged += FusionGameplayPlayerController_OnBuffListChanged;
         }
@@ -210,7 +212,7 @@ public partial class FusionGameplayPlayerController : NetworkBehaviour, IFaction
         int index = 0; //need to remove indexes on the server side, while doing so, the buffs shift to the left instead reducing size
         while(serverBuffList.Count > index)
         {
-            if (serverBuffList[index].BuffApplierType != BuffApplierLogicType.ALL)
+            if (serverBuffList[index].BuffApplierType != BuffApplierType.ALL)
             {
                 index++;
                 continue;

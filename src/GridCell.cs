@@ -96,6 +96,7 @@ public class GridCell : MonoBehaviour
         clickedGridCell.Value = this;
 
         GridCellClicked.Invoke();
+        OnClick?.Invoke(this, new PositionAndTransform { gridPosition = GetGridPosition(), transform = transform });
     }
 
 }

@@ -14,14 +14,14 @@ public class LobbyObject
     public String lobbyReady;
     public String sessionCode;
     
-    public LobbyObject(int maxPlayers, int maxRounds, int timePerTurn, string map, string lobbyName, string lobbyReady, string sessionCode)
+    public LobbyObject(int maxPlayer, int maxRound, int time, string map, string name, string ready, string session)
     {
-        this.maxPlayers = maxPlayers;
-        this.maxRounds = maxRounds;
-        this.timePerTurn = timePerTurn;
+        this.maxPlayers = maxPlayer;
+        this.maxRounds = maxRound;
+        this.timePerTurn = time;
         this.map = map;
-        this.lobbyName = lobbyName;
-        this.lobbyReady = lobbyReady;
-        this.sessionCode = sessionCode;
+        this.lobbyName = name;
+        this.lobbyReady = ready;
+        this.sessionCode = session;
     }
 }

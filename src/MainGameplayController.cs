@@ -97,6 +97,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         }
 
         turnSystem = new TurnSystem(FusionStagingServerController.Instance.GetPlayerListMap());
+        pregameUnitIds = StaticGameProperties.PREGAME_UNIT_IDS;
 
         // Fusion Start Sync 
         CurrentPlayerTurn = turnSystem.GetCurrentPlayerTurn();
@@ -842,7 +843,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return null;
         }
 
-        var localBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + System.IO.Path.DirectorySeparatorChar + assetBundlePath);
+        var localBundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, assetBundlePath));
         var targetObject = localBundle.LoadAllAssets<GameObject>()[0];
         localBundle.Unload(false);
 
@@ -861,7 +862,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
     {
         Debug.Log("Spawning an unsynced prefab on proxy");
 
-        var localBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + System.IO.Path.DirectorySeparatorChar + path.ToString());
+        var localBundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, path.ToString()));
         var targetObject = localBundle.LoadAllAssets<GameObject>()[0];
         localBundle.Unload(false);
 

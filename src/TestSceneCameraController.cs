@@ -2,6 +2,13 @@ using UnityEngine;
 
 public class TestSceneCameraController : CameraController
 {
+    // Defaults match the base camera: 10 units high, tilted 45 degrees, cells 2 units apart.
+    [SerializeField] private float distCameraToCenter = 10.0f;
+    [SerializeField] private float Anchor_to_vertex_height = 2.0f;
+    [SerializeField] private float cameraRotX = 45.0f;
+    [SerializeField] private float cameraRotY = 0.0f;
+    [SerializeField] private float cameraRotZ = 0.0f;
+
     public override void PlaceCamera(int width, int height, int padding, float xOffset, float zOffset)
     {
         //The anchor is always a tile right in the middle

@@ -168,7 +168,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
             IMovementAction move = gameObject.AddComponent(moveType) as IMovementAction;
             move.Setup(this);
 
-            Actions[ActionKeys.MOVE] = new List<IWelbevexAction> { move };
+            Actions[ActionKeys.MOVEMENT] = new List<IWelbevexAction> { move };
         }
 
         var attackType = IAttackAction.GetAttackType(AttackType);
@@ -294,7 +294,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         // position instead of the clip.
         SetRootMotion(!Walking);
         welbevexAnimator.SetBool("Death", Death);
-        // Attack, special, hurt and encore replay as edge-detected counters. The authority bumps a
+        // Attack, special, hurt, entry and encore replay as edge-detected counters. The authority bumps a
         // networked count, and each peer fires the trigger once when its count passes the last
         // value it rendered, so a late joiner does not replay old ones.
         if(AttackCount > _lastVisibleAttack) {
@@ -309,9 +309,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
             welbevexAnimator.SetTrigger("Hurt");
         }
         _lastVisibleHurt = HurtCount;
-        // Entry is tested against zero, not against _lastVisibleEntry, so once any entry has
-        // played the trigger is set again on every Render frame.
-        if (EntryCount > 0) {
+        if (EntryCount > _lastVisibleEntry) {
             welbevexAnimator.SetTrigger("Entry");
         }
         _lastVisibleEntry = EntryCount;

@@ -1,0 +1,8 @@
+/// <summary>
+/// How a buff is applied. Secret buffs act on their own through events.
+/// </summary>
+public enum BuffApplierType
+{
+    ALL,
+    Secret
+}

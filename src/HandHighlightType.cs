@@ -1,0 +1,7 @@
+/// <summary>
+/// How a hand card is lit.
+/// </summary>
+public enum HandHighlightType
+{
+    normal
+}

@@ -1,0 +1,28 @@
+// Stand-in for Unity Gaming Services (Unity.Services.Authentication): anonymous sign-in in this process.
+using System;
+using System.Threading.Tasks;
+
+namespace Unity.Services.Authentication
+{
+    public sealed class AuthenticationService
+    {
+        public static AuthenticationService Instance { get; } = new AuthenticationService();
+
+        public event Action SignedIn;
+
+        /// <summary>Null until the first sign-in.</summary>
+        public string PlayerId { get; private set; }
+
+        public bool IsSignedIn => PlayerId != null;
+
+        /// <summary>
+        /// Each call signs in as a new anonymous player (a new PlayerId), then raises SignedIn.
+        /// </summary>
+        public Task SignInAnonymouslyAsync()
+        {
+            PlayerId = Guid.NewGuid().ToString("N");
+            SignedIn?.Invoke();
+            return Task.CompletedTask;
+        }
+    }
+}

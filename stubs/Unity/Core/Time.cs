@@ -1,0 +1,15 @@
+// Stand-in for the Unity engine: Time on the simulated clock (one fixed step of 0.02 s per frame).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time => (float)PlayerLoop.Now;
+        public static float fixedTime => (float)PlayerLoop.Now;
+        public static float unscaledTime => (float)PlayerLoop.Now;
+        public static float realtimeSinceStartup => (float)PlayerLoop.Now;
+        public static float deltaTime => PlayerLoop.Step;
+        public static float unscaledDeltaTime => PlayerLoop.Step;
+        public static float fixedDeltaTime => PlayerLoop.Step;
+        public static int frameCount => PlayerLoop.frame;
+    }
+}
