@@ -9,7 +9,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        string scene = args.FirstOrDefault(a => !a.StartsWith("-")) ?? Scenes.menuScreen;
+        string scene = args.Length > 0 && !args[0].StartsWith("-") ? args[0] : Scenes.menuScreen;
         SceneBuilders.RegisterAll();
         SceneManager.LoadScene(scene);
         if (args.Contains("--server")) SceneBuilders.StartServer();

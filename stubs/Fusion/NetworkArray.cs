@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Fusion
 {
@@ -9,7 +10,6 @@ namespace Fusion
     internal interface INetworkArray
     {
         Array Copy();
-        bool ContentEquals(Array values);
         void Load(Array values);
     }
 
@@ -37,23 +37,11 @@ namespace Fusion
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)ToArray()).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        public override bool Equals(object obj) => obj is NetworkArray<T> other && ((INetworkArray)this).ContentEquals(other.ToArray());
+        public override bool Equals(object obj) => obj is NetworkArray<T> other && ToArray().SequenceEqual(other.ToArray());
         public override int GetHashCode() => Length;
         public override string ToString() => "[" + string.Join(", ", ToArray()) + "]";
 
         Array INetworkArray.Copy() => ToArray();
-
-        bool INetworkArray.ContentEquals(Array values)
-        {
-            T[] other = (T[])values;
-            if (other.Length != Length) return false;
-            for (int i = 0; i < other.Length; i++)
-            {
-                if (!EqualityComparer<T>.Default.Equals(_items[i], other[i])) return false;
-            }
-            return true;
-        }
-
         void INetworkArray.Load(Array values) => Array.Copy(values, Storage(), Length);
 
         private T[] Storage() => _items ?? throw new InvalidOperationException("NetworkArray used before its behaviour was sized (spawned)");

@@ -39,6 +39,16 @@ namespace Fusion
         private readonly Queue<NetworkObject> _spawnQueue = new Queue<NetworkObject>();
         private bool _spawning;
 
+        // An engine reset (between tests) forgets every runner, and with them their sessions.
+        static NetworkRunner()
+        {
+            Engine.OnReset += () =>
+            {
+                foreach (var runner in _instances.ToArray()) runner.OnDestroy();
+                _instances.Clear();
+            };
+        }
+
         /// <summary>Every live runner of this process (stand-in extra).</summary>
         public static IReadOnlyList<NetworkRunner> Instances => _instances.Where(r => r != null).ToList();
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity Gaming Services (Unity.Services.Authentication): anonymous sign-in in this process.
+// Stand-in for Unity Gaming Services (Unity.Services.Authentication): anonymous sign-in in this process; Engine.Reset signs out.
 using System;
 using System.Threading.Tasks;
 
@@ -7,6 +7,16 @@ namespace Unity.Services.Authentication
     public sealed class AuthenticationService
     {
         public static AuthenticationService Instance { get; } = new AuthenticationService();
+
+        private AuthenticationService()
+        {
+            // Engine.Reset (between tests) signs out and drops the handlers, as a new process would.
+            UnityEngine.Engine.OnReset += () =>
+            {
+                PlayerId = null;
+                SignedIn = null;
+            };
+        }
 
         public event Action SignedIn;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity Gaming Services (Unity.Services.Lobbies): an in-memory lobby store for this process.
+// Stand-in for Unity Gaming Services (Unity.Services.Lobbies): an in-memory lobby store for this process; Engine.Reset empties it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,19 @@ namespace Unity.Services.Lobbies
         private readonly Dictionary<string, Lobby> lobbies = new Dictionary<string, Lobby>();
         private readonly HashSet<string> privateLobbyIds = new HashSet<string>();
         private readonly Random random = new Random();
+
+        private LobbyService()
+        {
+            // Engine.Reset (between tests) empties the store, as a new process would.
+            UnityEngine.Engine.OnReset += () =>
+            {
+                lock (lobbies)
+                {
+                    lobbies.Clear();
+                    privateLobbyIds.Clear();
+                }
+            };
+        }
 
         /// <summary>The creator (options.Player) becomes host and first member.</summary>
         public Task<Lobby> CreateLobbyAsync(string lobbyName, int maxPlayers, CreateLobbyOptions options = null) => Call(() =>

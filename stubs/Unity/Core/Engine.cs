@@ -114,6 +114,7 @@ namespace UnityEngine
         public static string Command(string line)
         {
             Install();
+            PlayerLoop.Settle();   // a scene loaded at the end of the last frame has run its Starts before input reaches it, as in Unity
             var output = new StringBuilder();
             List<string> args = Split(line ?? "");
             string verb = args.Count > 0 ? args[0].ToLowerInvariant() : "";

@@ -98,6 +98,13 @@ namespace UnityEngine
             foreach (Transform t in RootTransforms.ToArray()) Refresh(t.gameObject);
         }
 
+        /// <summary>What the next frame does first (destroys due, then Starts): a command acts on the scene as drawn.</summary>
+        internal static void Settle()
+        {
+            ProcessDestroys();
+            RunStarts();
+        }
+
         private static void RunStarts()
         {
             for (int pass = 0; pass < 10; pass++)
