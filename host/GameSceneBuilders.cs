@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using Fusion;
 using TMPro;
@@ -22,6 +21,7 @@ public static partial class SceneBuilders
         Engine.RegisterScene(GameScenes.game, "game", BuildGame);
         Engine.RegisterScene(7, "testingStaging", BuildTestingStaging);
         Engine.RegisterScene(GameScenes.testingMain, "testingMain", BuildTestingMain);
+        Engine.OnReset += () => { remotes.Clear(); lastRemote = null; };
     }
 
     /// <summary>The NetworkRunner prefab the menus and the testing scene instantiate: the runner and its input callbacks.</summary>
@@ -52,8 +52,10 @@ public static partial class SceneBuilders
     {
         var v = new GameAssets();
         Transform canvas = SharedSceneObjects(out Camera camera);
-        camera.transform.position = new Vector3(7, 10, -3);
+        // The grid places the camera through the (disabled) TestSceneCameraController, whose inherited pan clamp would
+        // pin it; the testing camera then flies it with WASD, Space, C and right-drag from the same 45-degree tilt.
         camera.transform.rotation = Quaternion.Euler(45, 0, 0);
+        camera.gameObject.AddComponent<TestSceneCameraController>().enabled = false;
         camera.gameObject.AddComponent<TestingCameraController>().Set("mainTransform", camera.transform);
         SceneNetworkObject<PathfindingController>("PathfindingController");
         Grid(v);
@@ -229,10 +231,16 @@ public static partial class SceneBuilders
 
         UnityEvent handUpdated = new UnityEvent(), endTurn = new UnityEvent(), acknowledge = new UnityEvent();
         handUpdated.AddListener(v.handUpdated.Raise);
-        endTurn.AddListener(v.forceEndTurn.Raise);
+        // RPC_ForceEndTurn (the turn timer ran out) reaches the player's own machine, whose end-turn path ends its turn;
+        // for a player of another machine (no input authority here) the host does that machine's part.
+        endTurn.AddListener(() =>
+        {
+            if (networkObject.HasInputAuthority) v.forceEndTurn.Raise();
+            else MainGameplayController.Instance.RPC_EndTurn(networkObject.InputAuthority);
+        });
         // The server's acknowledgement reaches the player like a network message: in the frame after the request
         // (RPCs are plain calls here, and the selection code sets its wait flag after sending the request).
-        acknowledge.AddListener(() => SynchronizationContext.Current.Post(_ => selection.Acknowledge(), null));
+        acknowledge.AddListener(() => { if (networkObject.HasInputAuthority) SynchronizationContext.Current.Post(_ => selection.Acknowledge(), null); });
         controller.Set("isLocalPlayerTurn", Wire.Ref<BoolReference>(v.localPlayerTurn))
             .Set("handIds", v.handIds)
             .Set("handPositions", v.handPositions)
@@ -427,6 +435,8 @@ public static partial class SceneBuilders
     /// </summary>
     public static string HostCommand(string line)
     {
+        string lobbyReply = LobbyCommand(line);
+        if (lobbyReply != null) return lobbyReply;
         string[] words = (line ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || !words[0].Equals("remote", StringComparison.OrdinalIgnoreCase)) return null;
         try

@@ -13,6 +13,7 @@ public static class Program
         SceneBuilders.RegisterAll();
         SceneManager.LoadScene(scene);
         if (args.Contains("--server")) SceneBuilders.StartServer();
+        Engine.Frame();
         string line;
         while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
         {

@@ -1,6 +1,8 @@
 // Test helper: loads a scene through host/'s builders on a fresh engine and drives it with typed commands.
 using System;
 using System.IO;
+using System.Linq;
+using Fusion;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,9 +26,63 @@ public static class Game
     public static string Do(params string[] commands)
     {
         string output = "";
-        foreach (string c in commands) output += Engine.Command(c);
+        foreach (string c in commands) output += SceneBuilders.HostCommand(c) ?? Engine.Command(c);
         return output;
     }
 
     public static string Screen() => Engine.Command("screen");
+
+    // ---- the game scene (tests-game) ----
+
+    /// <summary>
+    /// A 2-player match as the host plays it: the server session (--server), this machine's client joins it as player 1
+    /// (as FusionClientController joins), `remote join Bob 2` joins player 2 as the lobby host. With bobReady Bob is
+    /// ready (player 1's bench-warmer turn ends at once) and ends his bench-warmer turn: it is player 1's first card turn.
+    /// </summary>
+    public static void StartMatch(bool bobReady = true)
+    {
+        Start("menu");
+        SceneBuilders.StartServer();
+        NetworkRunner client = UnityEngine.Object.Instantiate(SceneBuilders.RunnerPrefab());
+        client.ProvideInput = true;
+        client.StartGame(new StartGameArgs { GameMode = GameMode.Client, SessionProperties = FusionServerCustomProperties.GetDefaultServerProperties(), DisableClientSessionCreation = true });
+        Do("remote join Bob 2");
+        if (bobReady) Do("remote Bob ready", "remote Bob endturn", "wait 3");
+    }
+
+    public static MainGameplayController Main => MainGameplayController.Instance;
+    public static FusionGameplayPlayerController Me => FusionGameplayPlayerController.Instance;
+    public static FusionGameplayPlayerController Bob =>
+        UnityEngine.Object.FindObjectsOfType<FusionGameplayPlayerController>().First(c => c.Object.InputAuthority == (PlayerRef)2);
+    public static WelbevexCharacterController Unit(int x, int y) =>
+        PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(x, y)).WelbevexCharacterController;
+    public static WelbevexCharacterController[] Units() =>
+        PathfindingController.Instance.FindAllCharactersPrimitive().Select(p => Unit(p.x, p.y)).ToArray();
+
+    /// <summary>Empties the board with the game's despawn, then spawns each (x, y, owner player, character id).</summary>
+    public static void Board(params (int x, int y, int owner, int id)[] units)
+    {
+        foreach (WelbevexCharacterController u in Units())
+        {
+            Main.DespawnCharacterFromGrid(u.GetGridPosition());
+            Main.DespawnCharacterFinal(u.Object);
+        }
+        foreach (var (x, y, owner, id) in units) Main.SpawnCharacter(new GridPosition(x, y), owner, id);
+        Do("wait 3");
+    }
+
+    /// <summary>Player 1's hand holds these card ids in this order (the server's hand), with that much stamina.</summary>
+    public static void Hand(int stamina, params int[] ids)
+    {
+        for (int i = 0; i < 7; i++)
+        {
+            Me.PlayerHand.Set(i, i < ids.Length ? ids[i] : 0);
+            Me.PlayerCardHandPositions.Set(i, i < ids.Length ? i : -1);
+        }
+        Me.SetCurrentStamina(stamina);
+        Do("wait 0.2");
+    }
+
+    /// <summary>Clicks each object in turn, past the selection's 0.1 s click cooldown.</summary>
+    public static string Click(params string[] names) => string.Concat(names.Select(n => Do("click " + n, "wait 0.2")));
 }

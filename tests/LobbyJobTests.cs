@@ -32,9 +32,9 @@ public class LobbyJobTests
 
     static string Scene() => Game.Screen().Split('\n')[0];
 
-    /// <summary>Carol types her name and joins CODE from the lobby menu.</summary>
+    /// <summary>Carol joins CODE from the lobby menu and looks at the room.</summary>
     static void JoinAsCarol(string code) =>
-        Game.Do($"type LobbyCodeField {code}", "click JoinButton");
+        Game.Do($"type LobbyCodeField {code}", "click JoinButton", "screen");
 
     static string CarolInMenuAndHanaHosts()
     {

@@ -346,6 +346,7 @@ namespace UnityEngine
             foreach (GameObject go in PlayerLoop.SceneObjects(false))
             {
                 var parts = new List<string>();
+                if (HiddenByCanvas(go)) continue;
                 foreach (Component c in go.components)
                 {
                     switch (c)
@@ -360,6 +361,14 @@ namespace UnityEngine
                 }
                 if (parts.Count > 0) output.AppendLine($"{go.name}: {string.Join(" | ", parts)}");
             }
+        }
+
+        /// <summary>A disabled Canvas draws nothing under it.</summary>
+        private static bool HiddenByCanvas(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() is Canvas c && !c.enabled) return true;
+            return false;
         }
 
         /// <summary>One line an object: line breaks in texts show as \n.</summary>

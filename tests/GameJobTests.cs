@@ -1,0 +1,100 @@
+// Job tests for the game scene (jobs 6, 7, 11, 12, 13, 15): a match as the host plays it, driven by typed commands.
+using System.Linq;
+using Fusion;
+using UnityEngine;
+using Xunit;
+
+public class GameJobTests
+{
+    [Fact]
+    public void Job6_SetUp_PlayersOnTheirCells_ReadyCheck_BenchWarmerRound()
+    {
+        Game.StartMatch(bobReady: false);
+        Assert.Empty(Game.Units());   // Bob is not ready: the game waits
+        GridPosition[] reserved = GridGameplayController.Instance.GetReservedPlayerPositions;
+        Assert.Equal(reserved.Take(2), PathfindingController.Instance.FindAllPlayersPrimitive());
+        Assert.Equal(new[] { 1, 2 }, reserved.Take(2).Select(p => (int)PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(p).FusionGameplayPlayerController.PlayerRef));
+
+        Game.Do("remote Bob ready");   // player 1's bench turn ends at once with a random bench unit
+        Game.Do("remote Bob endturn", "wait 3");
+        WelbevexCharacterController[] units = Game.Units();
+        Assert.Equal(new[] { 1, 2 }, units.Select(u => u.Faction).OrderBy(f => f));
+        Assert.All(units, u => Assert.Contains(u.CharacterId, StaticGameProperties.PREGAME_UNIT_IDS));
+        Assert.Equal(1, Game.Main.CurrentTurnCycle);
+        string screen = Game.Screen();
+        Assert.Contains("PlayerName: \"[Player:1]Guest\"", screen);
+        Assert.Contains("PlayerName: \"[Player:2]Bob\"", screen);
+    }
+
+    [Fact]
+    public void Job7_EndTurnButton_PassesTheTurn_StaminaAndDrawsFollowTheRules()
+    {
+        Game.StartMatch();
+        Assert.Equal((3, 3, 4), (Game.Me.CurrentStamina, Game.Me.MaxStamina, Game.Me.PlayerHand.Count(id => id != 0)));
+        Game.Click("EndTurnButton");
+        Assert.Equal(2, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal((3, 4), (Game.Bob.CurrentStamina, Game.Bob.PlayerHand.Count(id => id != 0)));
+        Game.Do("remote Bob endturn");
+        Assert.Equal((1, 2), ((int)Game.Main.CurrentPlayerTurn, Game.Main.CurrentTurnCycle));
+        Assert.Equal((4, 4, 5), (Game.Me.CurrentStamina, Game.Me.MaxStamina, Game.Me.PlayerHand.Count(id => id != 0)));
+    }
+
+    [Fact]
+    public void Job11_Hud_ShowsTurnTimerStaminaHandPlayersToast_TabHidesIt()
+    {
+        Game.StartMatch();
+        string screen = Game.Screen();
+        string[] hand = Game.Me.PlayerHand.Where(id => id != 0).Select(id => $"CardName: \"{CardModel.GetCardData(id).Name}\"").ToArray();
+        Assert.Equal(4, hand.Length);
+        foreach (string line in hand.Concat(new[] { "CurrentPlayerText: \"YOU!\"", "StaminaText: \"3\"",
+            "PlayerHandCount: \"4\"", "PlayerDeckCount: \"11\"", "ToastText: \"Toast:\\nITS YOUR TURN!\"", "EndTurnButton: color RGBA(1.000, 0.922, 0.016, 1.000)", "UnitHealth: \"3\"" }))
+            Assert.Contains(line, screen);
+        Assert.Matches("TurnTimerText: \"5[0-9] seconds\"", screen);
+        Game.Click("EndTurnButton");
+        screen = Game.Screen();
+        Assert.Contains("CurrentPlayerText: \"Bob\"", screen);
+        Assert.Contains("EndTurnButton: color RGBA(0.500, 0.500, 0.500, 1.000)", screen);
+        Game.Do("key tab");
+        Assert.DoesNotContain("CurrentPlayerText", Game.Screen());
+        Game.Do("key tab");
+        Assert.Contains("CurrentPlayerText", Game.Screen());
+    }
+
+    [Fact]
+    public void Job12_Camera_PlacedOverTheGrid_RightDragPansWithinLimits()
+    {
+        Game.StartMatch();
+        Transform camera = Camera.main.transform;
+        Assert.Equal(new Vector3(7, 10, -3), camera.position);   // centred on the 8 x 8 grid, looking down at 45 degrees
+        Game.Do("drag 10 0");   // right-drag: 10 px at 4 units/px/s over 0.02 s frames
+        Assert.Equal(6.2f, camera.position.x, 3);
+        Game.Do("drag 1000 -1000");
+        Assert.Equal((0.6f, -3f + 6.4f), (Mathf.Round(camera.position.x * 1000) / 1000, Mathf.Round(camera.position.z * 1000) / 1000));
+    }
+
+    [Fact]
+    public void Job13_HostConsole_SpawnsAUnit_UTogglesTheLog_LeaveShutsTheRunnerDown()
+    {
+        Game.StartMatch();
+        Game.Do("key y", "type ConsoleInput SPAWN 2 3 16", "key return", "wait 3");
+        Assert.Equal("Mukbang", Game.Unit(2, 3).Name.Value);
+        Assert.DoesNotContain("LogText", Game.Screen());
+        Game.Do("key u");
+        Assert.Contains("[Command] Spawning Unit (ID= 16 ) on pos 2, 3", Engine.Find("LogText").GetComponent<TMPro.TMP_Text>().text);
+        Assert.Contains("LeaveLabel: \"Return to menu\"", Game.Screen());
+        Game.Click("LeaveButton");
+        Assert.DoesNotContain(NetworkRunner.Instances, r => r.IsRunning);
+    }
+
+    [Fact]
+    public void Job15_TestingScene_HostSessionLoadsTestingMain_SpawnPlacesUnits()
+    {
+        Game.Start("testingStaging");
+        Game.Do("wait 0.1");
+        Assert.Contains("scene testingMain", Game.Screen());
+        Assert.True(NetworkRunner.Instances.Single().IsServer);
+        Game.Do("key y", "type ConsoleInput SPAWN 4 1 7", "key return", "wait 3");
+        Assert.Equal((7, 100), (Game.Unit(4, 1).CharacterId, Game.Unit(4, 1).Faction));
+        Assert.Contains("UnitName: \"Basic Dancer\"", Game.Screen());
+    }
+}

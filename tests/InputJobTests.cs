@@ -1,0 +1,84 @@
+// Job 16: the client's input each tick (FusionClientInputs -> NetworkInputData), read as a networked object of the player reads it.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Fusion;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Stands for a player's networked object: records the input its player sent each tick.</summary>
+public class InputProbe : NetworkBehaviour
+{
+    private readonly List<NetworkInputData> seen = new List<NetworkInputData>();
+    public List<NetworkInputData> Seen => seen;
+
+    public override void FixedUpdateNetwork()
+    {
+        if (GetInput(out NetworkInputData data)) seen.Add(data);
+    }
+}
+
+public class InputJobTests
+{
+    /// <summary>The testing scene's host session with a probe owned by the local player.</summary>
+    static InputProbe Probe()
+    {
+        Game.Start("testingStaging");
+        NetworkRunner runner = NetworkRunner.Instances.Single(r => r.IsServer);
+        GameObject prefab = Engine.CreatePrefab("InputProbe");
+        prefab.AddComponent<NetworkObject>();
+        prefab.AddComponent<InputProbe>();
+        return runner.Spawn(prefab, inputAuthority: runner.LocalPlayer).GetComponent<InputProbe>();
+    }
+
+    /// <summary>Holds or releases keys through the engine's Input (the typed `key` command holds one key for one frame).</summary>
+    static void Keys(string method, IEnumerable<KeyCode> keys)
+    {
+        MethodInfo m = typeof(Input).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic);
+        foreach (KeyCode k in keys) m.Invoke(null, new object[] { k });
+    }
+
+    [Fact]
+    public void Job16_HeldKeyReachesTheTickInput()
+    {
+        InputProbe probe = Probe();
+
+        Game.Do("key w");
+
+        Assert.Contains(probe.Seen, d => d.direction == Vector3.forward);
+        Assert.Equal(Vector3.zero, probe.Seen.Last().direction);
+    }
+
+    [Theory]
+    [InlineData("W D", 1, 1, false, false)]
+    [InlineData("W S A", -1, 0, false, false)]
+    [InlineData("X R", 0, 0, true, true)]
+    public void HeldKeysGiveDirectionJumpAndReset(string held, float x, float z, bool jump, bool reset)
+    {
+        InputProbe probe = Probe();
+        KeyCode[] keys = held.Split(' ').Select(k => System.Enum.Parse<KeyCode>(k)).ToArray();
+
+        Keys("Press", keys);
+        Engine.Frame();
+        Engine.Frame();
+        Keys("Release", keys);
+
+        NetworkInputData[] last = probe.Seen.TakeLast(2).ToArray();
+        Assert.All(last, d => Assert.Equal(new Vector3(x, 0, z), d.direction));
+        Assert.All(last, d => Assert.Equal((jump, reset), ((bool)d.jump, (bool)d.resetPos)));
+    }
+
+    [Fact]
+    public void RightClickOnlyOnThePressTick()
+    {
+        InputProbe probe = Probe();
+        int before = probe.Seen.Count;
+
+        Keys("Press", new[] { KeyCode.Mouse1 });
+        Engine.Frame();
+        Engine.Frame();
+        Keys("Release", new[] { KeyCode.Mouse1 });
+
+        Assert.Equal(new[] { true, false }, probe.Seen.Skip(before).Select(d => (bool)d.rightClick));
+    }
+}
