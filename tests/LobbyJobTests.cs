@@ -11,20 +11,19 @@ using Xunit;
 public class LobbyJobTests
 {
     /// <summary>Name typed in the menu, then lobby menu, Host, settings (4 seats), Host: the lobby room of a new lobby.</summary>
-    internal static void HostLobby(string name, bool server = false, string dataPath = null)
+    internal static void HostLobby(string name, bool server = false)
     {
-        Game.Start("menu", dataPath);
+        Game.Start("menu");
         if (server) SceneBuilders.StartServer();
         Game.Do($"type PlayerNameField {name}", "click EnterLobbyButton", "click HostButton", "slide MaxPlayerSlider 4", "click HostButton");
     }
 
-    /// <summary>The lobby as the service holds it now.</summary>
-    internal static Lobby Stored() => LobbyService.Instance.GetLobbyAsync(LobbyRepository.Instance.GetLobby().Id).Result;
+    /// <summary>A value of the lobby's data as the service holds it now.</summary>
+    internal static string Data(string key) =>
+        LobbyService.Instance.GetLobbyAsync(LobbyRepository.Instance.GetLobby().Id).Result.Data[key].Value;
 
-    internal static string Data(string key) => Stored().Data[key].Value;
-
-    /// <summary>A member on another machine (the host's `lobby` command); returns its last word (a lobby code for host/join).</summary>
-    internal static string Member(string line) => SceneBuilders.LobbyCommand(line).Trim().Split(' ').Last();
+    /// <summary>A member on another machine (the host's typed `lobby` command); returns its last word (a lobby code for host/join).</summary>
+    internal static string Member(string line) => Game.Do(line).Trim().Split(' ').Last();
 
     /// <summary>The name cards shown under PlayerCards or SpectatorCards.</summary>
     static string[] Names(string parent) =>
@@ -79,7 +78,7 @@ public class LobbyJobTests
         JoinAsCarol(new string('Z', length));
 
         Assert.Equal("scene lobbyMenu", Scene());
-        Assert.Equal("", log.ToString());
+        Assert.Equal("", log.ToString());   // never asked the service (an unknown code logs "Lobby not found")
     }
 
     // ---- job 3: lobby settings and map list ----
@@ -157,6 +156,23 @@ public class LobbyJobTests
         Game.Do("click JoinSpectatorsButton", "wait 1.1");
         Assert.Empty(Names("PlayerCards"));
         Assert.Equal(new[] { "M: Alice", "Bob" }, Names("SpectatorCards"));
+
+        Game.Do("click JoinPlayersButton", "wait 1.1");
+        Assert.Equal(new[] { "M: Alice" }, Names("PlayerCards"));
+    }
+
+    [Fact]
+    public void MemberWhoLeftIsBlankedOnNextPoll()
+    {
+        HostLobby("Alice");
+        Member("lobby join Bob");
+        Game.Do("wait 1.1");
+        Assert.Equal(new[] { "M: Alice", "Bob" }, Names("PlayerCards"));
+
+        Member("lobby Bob leave");
+        Game.Do("wait 1.1");
+
+        Assert.Equal(new[] { "M: Alice" }, Names("PlayerCards"));
     }
 
     [Fact]
@@ -197,7 +213,7 @@ public class LobbyJobTests
         Game.Do("click LeaveButton");
 
         Assert.Equal("scene menu", Scene());
-        Assert.StartsWith("error: Lobby not found", SceneBuilders.LobbyCommand("lobby Bob ready"));
+        Assert.StartsWith("error: Lobby not found", Game.Do("lobby Bob ready"));
     }
 
     [Fact]
@@ -239,8 +255,7 @@ public class LobbyJobTests
         Assert.Equal(session, Data(LobbyDataObjectKey.SESSION_CODE));
         Assert.Equal("scene gameStaging", Scene());
 
-        SceneBuilders.HostCommand("remote join Bob");
-        Game.Do("wait 0.1");
+        Game.Do("remote join Bob", "wait 0.1");
 
         Assert.Equal("scene game", Scene());
         Assert.Equal(new[] { "Alice", "Bob" },
@@ -259,6 +274,34 @@ public class LobbyJobTests
     }
 
     [Fact]
+    public void PlayerLeavingStagingIsDroppedFromTheCount()
+    {
+        HostLobby("Alice", server: true);
+        foreach (string n in new[] { "Bob", "Cy" }) { Member($"lobby join {n}"); Member($"lobby {n} ready"); }
+        Game.Do("click ReadyButton", "wait 1.1", "click StartGameButton");
+
+        Game.Do("remote join Bob", "remote Bob leave", "remote join Cy", "wait 0.1");
+
+        Assert.Equal("scene gameStaging", Scene());
+        Assert.Equal(new[] { "Alice", "Cy" },
+            FusionStagingServerController.Instance.GetPlayerListMap().Values.Select(p => p.PlayerName.Value).OrderBy(n => n));
+    }
+
+    [Fact]
+    public void HeadlessServerBootsItselfIntoStaging()
+    {
+        Game.Start("menu");
+        Application.isBatchMode = true;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
+        Engine.Frame();
+        Assert.Equal("scene gameStaging", Scene());
+
+        Game.Do("remote join Ann 1", "wait 0.1");
+
+        Assert.Equal("scene game", Scene());
+    }
+
+    [Fact]
     public void MemberJoinsPublishedSessionAndRegisters()
     {
         Game.Start("menu");
@@ -270,8 +313,7 @@ public class LobbyJobTests
         Member($"lobby Hana session {session}");
         Game.Do("wait 1.1");
         Assert.Equal("scene gameStaging", Scene());
-        SceneBuilders.HostCommand("remote join Hana 2");
-        Game.Do("wait 0.1");
+        Game.Do("remote join Hana 2", "wait 0.1");
 
         Assert.Equal("scene game", Scene());
         PlayerInfo carol = FusionStagingServerController.Instance.GetPlayerListMap().Values.Single(p => p.PlayerName.Value == "Carol");

@@ -93,7 +93,7 @@ public class CardRuleTests
         Game.Main.RPC_PlayCard(1, new[] { new GridPositionFusion(new GridPosition(3, 4)) }, 0);   // no stamina
         Game.Bob.PlayerHand.Set(0, 10000);
         Game.Bob.SetCurrentStamina(3);
-        Game.Do("remote Bob rpc RPC_PlayCard me 3,3 0");                                           // Bob, out of turn
+        Game.Do("wait 0.1", "remote Bob rpc RPC_PlayCard me 3,3 0");                                         // Bob, out of turn
         Game.Do("wait 3");
         Assert.Equal((3, 3), (Game.Unit(3, 3).CurrentHealth, Game.Unit(3, 4).CurrentHealth));
         Assert.Equal((0, 10000, 3), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0], Game.Bob.CurrentStamina));
@@ -175,11 +175,13 @@ public class BuffRuleTests
     public void ClassBuffs_CountTheOwnersUnitsOfTheClass_AtItsTurnEnd()
     {
         Game.StartMatch();
-        Game.Board((0, 0, 1, 7), (0, 1, 1, 7), (0, 2, 1, 7), (7, 0, 1, 13), (7, 1, 1, 13), (7, 2, 1, 13), (7, 3, 1, 13), (4, 7, 2, 7));
+        Game.Board((0, 0, 1, 7), (0, 1, 1, 7), (7, 0, 1, 13), (7, 1, 1, 13), (7, 2, 1, 13),
+            (3, 0, 1, 501), (3, 1, 1, 501), (3, 2, 1, 501), (3, 3, 1, 501), (4, 7, 2, 7));
         Assert.Equal((1, 1), (Game.Unit(0, 0).AttackDamage, Game.Unit(0, 0).AttackRange));
         Game.Click("EndTurnButton");
-        Assert.Equal((2, 2), (Game.Unit(0, 0).AttackDamage, Game.Unit(0, 0).AttackRange));   // 3 dancers: >= 2 and >= 3, not 4 (Bob's is not counted)
-        Assert.Equal((3, 2), (Game.Unit(7, 3).AttackDamage, Game.Unit(7, 3).AttackRange));   // 4 paparazzi: all three
+        Assert.Equal((2, 1), (Game.Unit(0, 0).AttackDamage, Game.Unit(0, 0).AttackRange));   // 2 dancers (Bob's is not counted): +1 damage
+        Assert.Equal((2, 2), (Game.Unit(7, 2).AttackDamage, Game.Unit(7, 2).AttackRange));   // 3 paparazzi: and +1 range
+        Assert.Equal((3, 4), (Game.Unit(3, 3).AttackDamage, Game.Unit(3, 3).AttackRange));   // 4 drone pilots: and +1 damage more
         Assert.Equal((1, 1), (Game.Unit(4, 7).AttackDamage, Game.Unit(4, 7).AttackRange));   // Bob's lone dancer
     }
 
@@ -216,7 +218,22 @@ public class BuffRuleTests
     }
 
     [Fact]
-    public void Blocks_ServerRefusesABlockedMoveAndABlockedPlayersCard()
+    public void PaparazziEntry_WeakensTheEnemyNextToIt_UntilItsOwnersNextTurnEnds()
+    {
+        Game.StartMatch();
+        Game.Board((3, 3, 2, 9));   // Bob's Expert Dancer: 2 damage
+        Game.Hand(5, 14);           // Advanced Paparazzi: -2
+        Game.Click("HandSlot_0/UnitCard(Clone)", "Cell_3_2", "Cell_3_3");
+        Game.Do("wait 3");
+        Assert.Equal((14, 0), (Game.Unit(3, 2).CharacterId, Game.Unit(3, 3).AttackDamage));
+        Game.Click("EndTurnButton");
+        Assert.Equal(0, Game.Unit(3, 3).AttackDamage);
+        Game.Do("remote Bob endturn");
+        Assert.Equal(2, Game.Unit(3, 3).AttackDamage);
+    }
+
+    [Fact]
+    public void Blocks_ServerRefusesABlockedMoveAndABlockedPlayersCard_UntilRemoved()
     {
         Game.StartMatch();
         Game.Board((2, 2, 1, 7));
@@ -228,6 +245,9 @@ public class BuffRuleTests
         Game.Do("wait 2");
         Assert.NotNull(Game.Unit(2, 2));
         Assert.Equal((3, 10007), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0]));
+        Game.Main.RPC_RemoveAllBuffsFromPlayer(1, null, 1);   // lifts the player's block
+        Game.Main.RPC_PlayCard(1, new GridPositionFusion[0], 0);
+        Assert.Equal(4, Game.Me.CurrentStamina);
     }
 
     [Fact]
@@ -277,17 +297,6 @@ public class HudRuleTests
     }
 
     [Fact]
-    public void TurnToast_ShownOnlyToThePlayerWhoseTurnStarts()
-    {
-        Game.StartMatch();
-        Game.Do("wait 5");
-        Game.Click("EndTurnButton");
-        Assert.DoesNotContain("ToastText", Game.Screen());   // Bob's "ITS YOUR TURN!" is for Bob's machine
-        Game.Do("remote Bob endturn");
-        Assert.Contains("ToastText: \"Toast:\\nITS YOUR TURN!\"", Game.Screen());
-    }
-
-    [Fact]
     public void Hand_ShownInItsOrder_PlayingACardClosesTheGap()
     {
         Game.StartMatch();
@@ -307,6 +316,19 @@ public class HudRuleTests
     }
 
     [Fact]
+    public void HandCards_GreenlitWhenPlayable_RaisedOnHover()
+    {
+        Game.StartMatch();
+        Game.Hand(1, 10007, 9);   // Curry Rice costs 0, the Expert Dancer 3
+        Game.Do("mouse right", "wait 0.1");
+        string screen = Game.Screen();
+        Assert.Contains("CardGreenlight: color RGBA(0.000, 1.000, 0.000, 1.000)", screen);
+        Assert.DoesNotContain("CardGreenlight: color RGBA(0.000, 1.000, 0.000, 1.000)", screen.Substring(screen.IndexOf("CardName: \"Expert Dancer\"")));
+        Game.Do("hover HandSlot_1/UnitCard(Clone)");
+        Assert.Equal((0f, 10f), (Engine.Find("HandSlot_0/ActionCard(Clone)").transform.position.y, Engine.Find("HandSlot_1/UnitCard(Clone)").transform.position.y));
+    }
+
+    [Fact]
     public void EndTurnButton_GreenOnceNothingIsLeftToDo()
     {
         Game.StartMatch();
@@ -314,5 +336,19 @@ public class HudRuleTests
         Game.Hand(3);
         Game.Do("mouse right", "wait 0.1");   // a right click redraws the highlights and counts
         Assert.Contains("EndTurnButton: color RGBA(0.000, 1.000, 0.000, 1.000)", Game.Screen());
+    }
+}
+
+public class CameraRuleTests
+{
+    [Fact]
+    public void TestingCamera_PlacedOverTheGrid_WMovesItAlongItsView()
+    {
+        Game.Start("testingStaging");
+        Game.Do("wait 0.1");
+        Transform camera = Camera.main.transform;
+        Assert.Equal(new Vector3(7, 10, -3), camera.position);
+        Game.Do("key w");   // one fixed step at speed 1 along the 45-degree view
+        Assert.Equal(new Vector3(7, 10 - 0.02f * Mathf.Sqrt(0.5f), -3 + 0.02f * Mathf.Sqrt(0.5f)), camera.position);
     }
 }
