@@ -17,7 +17,9 @@ public class BuffJobTests
         Assert.Contains("UnitAttack: \"0\"", Game.Screen());
 
         Game.Click("EndTurnButton");                 // applied in player 1's turn: lasts through Bob's next turn
+        Game.Do("remote Bob rpc RPC_WelbevexAction 2,3 2,4 me MOVEMENT");
         Assert.True(bobs.Snared);
+        Assert.Equal(bobs, Game.Unit(2, 3));         // a snared unit cannot move
         Game.Do("remote Bob endturn");
         Assert.False(bobs.Snared);
         Assert.Equal(1, bobs.AttackDamage);

@@ -76,6 +76,7 @@ public class GameJobTests
     public void Job13_HostConsole_SpawnsAUnit_UTogglesTheLog_LeaveShutsTheRunnerDown()
     {
         Game.StartMatch();
+        Game.Board();   // no random bench unit on the cell
         Game.Do("key y", "type ConsoleInput SPAWN 2 3 16", "key return", "wait 3");
         Assert.Equal("Mukbang", Game.Unit(2, 3).Name.Value);
         Assert.DoesNotContain("LogText", Game.Screen());

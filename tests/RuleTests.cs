@@ -93,7 +93,7 @@ public class CardRuleTests
         Game.Main.RPC_PlayCard(1, new[] { new GridPositionFusion(new GridPosition(3, 4)) }, 0);   // no stamina
         Game.Bob.PlayerHand.Set(0, 10000);
         Game.Bob.SetCurrentStamina(3);
-        Game.Do("wait 0.1", "remote Bob rpc RPC_PlayCard me 3,3 0");                                         // Bob, out of turn
+        Game.Do("wait 0.1", "remote Bob rpc RPC_PlayCard me 3,3 0");   // Bob (his hand synced), out of turn
         Game.Do("wait 3");
         Assert.Equal((3, 3), (Game.Unit(3, 3).CurrentHealth, Game.Unit(3, 4).CurrentHealth));
         Assert.Equal((0, 10000, 3), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0], Game.Bob.CurrentStamina));
@@ -186,7 +186,7 @@ public class BuffRuleTests
     }
 
     [Fact]
-    public void Aura_UntargetableAtExactlyItsRange_EndsWhenTheAllyWalksOut()
+    public void Aura_UntargetableAtExactlyItsRange_FollowsAlliesWalkingOutAndIn()
     {
         Game.StartMatch();
         Game.Board((4, 5, 1, 7), (5, 5, 1, 7), (4, 4, 1, 16));   // Mukbang's aura: range 1
@@ -195,6 +195,9 @@ public class BuffRuleTests
         Game.Click("Cell_4_5", "Cell_3_6");
         Game.Do("wait 2");
         Assert.False(Game.Unit(3, 6).Untargetable);
+        Game.Click("Cell_5_5", "Cell_5_4");   // and one walking into range gets it
+        Game.Do("wait 2");
+        Assert.True(Game.Unit(5, 4).Untargetable);
     }
 
     [Fact]
