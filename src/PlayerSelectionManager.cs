@@ -241,10 +241,6 @@ public class PlayerSelectionManager : MonoBehaviour
     /// </summary>
     public void Acknowledge()
     {
-        if (!playerNetworkObject.HasInputAuthority)
-        {
-            return;
-        }
         isAwaitingAcknowledge.Value = false;
         if (MainGameplayController.Instance.IsInputValid)
         {
@@ -308,7 +304,6 @@ public class PlayerSelectionManager : MonoBehaviour
             // implements several interfaces.
             if (playerSelection.SufficientMandatoryPositionsSelected())
             {
-                isAwaitingAcknowledge.Value = true;
                 if (playerSelection.GetCurrentAction() is IMovementAction)
                 {
                     MainGameplayController.Instance.RPC_WelbevexAction(playerSelection.GetCurrentSelectedCharacterGameObject().GetComponent<NetworkObject>(),
@@ -335,6 +330,7 @@ public class PlayerSelectionManager : MonoBehaviour
 
                 // Input is locked until Acknowledge. Then all local selection and highlights are
                 // cleared, because the server now owns the outcome.
+                isAwaitingAcknowledge.Value = true;
                 playerSelection.TotalDeselect();
                 GridCellHighlightReset();
                 HandGreenlightReset();
