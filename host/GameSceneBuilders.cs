@@ -9,7 +9,6 @@ using System.Threading;
 using Fusion;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -21,7 +20,6 @@ public static partial class SceneBuilders
         Engine.RegisterScene(GameScenes.game, "game", BuildGame);
         Engine.RegisterScene(7, "testingStaging", BuildTestingStaging);
         Engine.RegisterScene(GameScenes.testingMain, "testingMain", BuildTestingMain);
-        Engine.OnReset += () => { remotes.Clear(); lastRemote = null; };
     }
 
     /// <summary>The NetworkRunner prefab the menus and the testing scene instantiate: the runner and its input callbacks.</summary>
@@ -51,7 +49,8 @@ public static partial class SceneBuilders
     static void BuildTestingMain()
     {
         var v = new GameAssets();
-        Transform canvas = SharedSceneObjects(out Camera camera);
+        Camera camera = Wire.MainCamera();
+        Transform canvas = Wire.Canvas();
         // The grid places the camera through the (disabled) TestSceneCameraController, whose inherited pan clamp would
         // pin it; the testing camera then flies it with WASD, Space, C and right-drag from the same 45-degree tilt.
         camera.transform.rotation = Quaternion.Euler(45, 0, 0);
@@ -79,10 +78,10 @@ public static partial class SceneBuilders
             .Set("currentPlayerTurnRef", v.currentPlayerTurn)
             .Set("turnTimerValue", v.turnTimerValue);
 
-        Transform canvasRoot = SharedSceneObjects(out Camera camera);
-        camera.gameObject.AddComponent<CameraController>().Set("mouseDisplacement", Wire.Ref<Vector2Reference>(v.rightHoldDisplacement));
+        Wire.MainCamera().gameObject.AddComponent<CameraController>().Set("mouseDisplacement", Wire.Ref<Vector2Reference>(v.rightHoldDisplacement));
 
         // HUD
+        Transform canvasRoot = Wire.Canvas();
         Transform canvas = Wire.Obj("GameplayCanvas", canvasRoot).transform;
         var hud = canvas.gameObject.AddComponent<GameplayCanvasController>();
         Listener(canvas.gameObject, v.handUpdated, hud.UpdateHand);
@@ -91,9 +90,8 @@ public static partial class SceneBuilders
         TextMeshProUGUI timer = Wire.Text("TurnTimerText", canvas);
         TextMeshProUGUI stamina = Wire.Text("StaminaText", canvas);
 
-        Button endTurnButton = Wire.Button("EndTurnButton", canvas);
+        Button endTurnButton = Wire.Button("EndTurnButton", canvas, "End Turn");
         Image endTurnImage = endTurnButton.gameObject.AddComponent<Image>();
-        Wire.Text("EndTurnLabel", endTurnButton.transform, "End Turn");
         var endTurn = endTurnButton.gameObject.AddComponent<EndTurn>()
             .Set("cellCount", Wire.Ref<IntegerReference>(v.validCellsCount))
             .Set("cardCount", Wire.Ref<IntegerReference>(v.validCardsCount))
@@ -136,16 +134,6 @@ public static partial class SceneBuilders
 
     // ---- scene parts ----
 
-    /// <summary>Camera, EventSystem (EventSystem.current) and the Canvas every scene here holds.</summary>
-    static Transform SharedSceneObjects(out Camera camera)
-    {
-        camera = Wire.Add<Camera>("Main Camera");
-        camera.tag = "MainCamera";
-        camera.orthographic = true;
-        EventSystem.current = Wire.Add<EventSystem>("EventSystem");
-        return Wire.Add<Canvas>("Canvas").transform;
-    }
-
     static T SceneNetworkObject<T>(string name) where T : NetworkBehaviour
     {
         GameObject go = Wire.Obj(name);
@@ -156,8 +144,8 @@ public static partial class SceneBuilders
     /// <summary>The grid (cells and player cells built from prefabs; the game spawns its walls as NetworkObjects).</summary>
     static GridGameplayController Grid(GameAssets v) =>
         SceneNetworkObject<GridGameplayController>("GridGameplayController")
-            .Set("gridCellPrefab", CellPrefab<GridCell>("Cell", v))
-            .Set("playerCellPrefab", CellPrefab<GridCellPlayer>("PlayerCell", v));
+            .Set("gridCellPrefab", CellPrefab<GridCell>("Cell", null, v.mouseOverCell, v.clickedCell, v.gridCellClicked))
+            .Set("playerCellPrefab", CellPrefab<GridCellPlayer>("PlayerCell", null, v.mouseOverCell, v.clickedCell, v.gridCellClicked));
 
     /// <summary>Host console (Y, type, Return) and log overlay (U) with its leave button.</summary>
     static void Console(Transform canvas)
@@ -173,8 +161,7 @@ public static partial class SceneBuilders
         Image panel = Wire.Add<Image>("LogPanel", console.transform);
         TextMeshProUGUI log = Wire.Text("LogText", console.transform);
         ConsolePrint print = console.AddComponent<ConsolePrint>();
-        Button leave = Wire.Button("LeaveButton", console.transform, print.ReturnToMenu);
-        Wire.Text("LeaveLabel", leave.transform, "Return to menu");
+        Button leave = Wire.Button("LeaveButton", console.transform, "Return to menu", print.ReturnToMenu);
         print.Set("text", log).Set("imgGO", panel.gameObject).Set("textGO", log.gameObject).Set("buttonGO", leave.gameObject);
         foreach (GameObject go in new[] { panel.gameObject, log.gameObject, leave.gameObject }) go.SetActive(false);
     }
@@ -199,10 +186,6 @@ public static partial class SceneBuilders
     }
 
     // ---- prefabs ----
-
-    static T PrefabChild<T>(string name, Transform parent) where T : Component => Engine.CreatePrefab(name, parent).AddComponent<T>();
-
-    static TextMeshProUGUI PrefabText(string name, Transform parent) => PrefabChild<TextMeshProUGUI>(name, parent);
 
     /// <summary>The player's gameplay controller with its input (selection, right click) and their event links.</summary>
     static NetworkObject PlayerControllerPrefab(GameAssets v)
@@ -270,14 +253,14 @@ public static partial class SceneBuilders
         Animator animator = model.AddComponent<Animator>();
         animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Character", animationClips = clips };
 
-        var labels = PrefabChild<WelbevexInterface>("UnitLabels", go.transform);
-        MeshRenderer nameBackground = PrefabChild<MeshRenderer>("UnitNameBackground", labels.transform);
+        var labels = Wire.PrefabChild<WelbevexInterface>("UnitLabels", go.transform);
+        MeshRenderer nameBackground = Wire.PrefabChild<MeshRenderer>("UnitNameBackground", labels.transform);
         nameBackground.sharedMaterial = new Material("NameBackground");
         labels.Set("character", character)
-            .Set("nameValue", PrefabChild<TextMeshPro>("UnitName", labels.transform))
-            .Set("attackDamageValue", PrefabChild<TextMeshPro>("UnitAttack", labels.transform))
-            .Set("attackRangeValue", PrefabChild<TextMeshPro>("UnitRange", labels.transform))
-            .Set("healthValue", PrefabChild<TextMeshPro>("UnitHealth", labels.transform))
+            .Set("nameValue", Wire.PrefabChild<TextMeshPro>("UnitName", labels.transform))
+            .Set("attackDamageValue", Wire.PrefabChild<TextMeshPro>("UnitAttack", labels.transform))
+            .Set("attackRangeValue", Wire.PrefabChild<TextMeshPro>("UnitRange", labels.transform))
+            .Set("healthValue", Wire.PrefabChild<TextMeshPro>("UnitHealth", labels.transform))
             .Set("nameBackgroundMesh", nameBackground);
 
         character.Set("characterRenderer", body)
@@ -296,37 +279,6 @@ public static partial class SceneBuilders
         return go.AddComponent<NetworkObject>();
     }
 
-    /// <summary>
-    /// A grid cell (GridCell) or player cell (GridCellPlayer): highlight materials named after the highlight,
-    /// a plain cell shows no material, so `screen` lists only highlighted cells.
-    /// </summary>
-    static T CellPrefab<T>(string name, GameAssets v) where T : GridCell
-    {
-        GameObject go = Engine.CreatePrefab(name);
-        MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-        GameObject mouseOver = Engine.CreatePrefab("MouseOver", go.transform);
-        mouseOver.SetActive(false);
-        UnityEvent clicked = new UnityEvent();
-        clicked.AddListener(v.gridCellClicked.Raise);
-        T cell = go.AddComponent<T>()
-            .Set("meshRenderer", renderer)
-            .Set("mouseoverVisual", mouseOver)
-            .Set("allyVisual", v.ally)
-            .Set("enemyVisual", v.enemy)
-            .Set("specialVisual", v.special)
-            .Set("selectedVisual", v.selected)
-            .Set("nullVisual", null)
-            .Set("currentMouseOverGridCell", v.mouseOverCell)
-            .Set("clickedGridCell", v.clickedCell)
-            .Set("GridCellClicked", clicked);
-        if (cell is GridCellPlayer)
-        {
-            cell.Set("highlightVisual", Engine.CreatePrefab("Highlight", go.transform))
-                .Set("model", Engine.CreatePrefab("PlayerModel", go.transform));
-        }
-        return cell;
-    }
-
     /// <summary>A hand card template (unit or action): texts, art, greenlight, and its button raising CardClicked.</summary>
     static GameObject CardPrefab(string name, CardType type, GameAssets v)
     {
@@ -336,15 +288,15 @@ public static partial class SceneBuilders
         button.onClick.AddListener(card.ButtonResponse);
         UnityEvent clicked = new UnityEvent();
         clicked.AddListener(v.cardClicked.Raise);
-        Image art = PrefabChild<Image>("CardArt", go.transform);
+        Image art = Wire.PrefabChild<Image>("CardArt", go.transform);
         card.Set("cardInterfaceType", type)
-            .Set("cardLevelTextLabel", PrefabText("CardCost", go.transform))
-            .Set("cardNameTextLabel", PrefabText("CardName", go.transform))
-            .Set("cardClassTextLabel", PrefabText("CardClass", go.transform))
-            .Set("cardDescriptionTextLabel", PrefabText("CardText", go.transform))
+            .Set("cardLevelTextLabel", Wire.PrefabText("CardCost", go.transform))
+            .Set("cardNameTextLabel", Wire.PrefabText("CardName", go.transform))
+            .Set("cardClassTextLabel", Wire.PrefabText("CardClass", go.transform))
+            .Set("cardDescriptionTextLabel", Wire.PrefabText("CardText", go.transform))
             .Set("cardGraphicImage", art)
             .Set("cardButton", button)
-            .Set("greenlight", PrefabChild<Image>("CardGreenlight", go.transform))
+            .Set("greenlight", Wire.PrefabChild<Image>("CardGreenlight", go.transform))
             .Set("graphic", art.gameObject)
             .Set("isLocalPlayerTurn", Wire.Ref<BoolReference>(v.localPlayerTurn))
             .Set("cardClickedEvent", clicked)
@@ -355,10 +307,10 @@ public static partial class SceneBuilders
             .Set("cardHighlight", Wire.Ref<IntegerArrayReference>(v.handGreenlight));
         if (type == CardType.Unit)
         {
-            card.Set("cardAttackTextLabel", PrefabText("CardAttack", go.transform))
-                .Set("cardAttackRangeTextLabel", PrefabText("CardRange", go.transform))
-                .Set("cardHealthTextLabel", PrefabText("CardHealth", go.transform))
-                .Set("cardMovementRangeTextLabel", PrefabText("CardMove", go.transform));
+            card.Set("cardAttackTextLabel", Wire.PrefabText("CardAttack", go.transform))
+                .Set("cardAttackRangeTextLabel", Wire.PrefabText("CardRange", go.transform))
+                .Set("cardHealthTextLabel", Wire.PrefabText("CardHealth", go.transform))
+                .Set("cardMovementRangeTextLabel", Wire.PrefabText("CardMove", go.transform));
         }
         return go;
     }
@@ -370,18 +322,18 @@ public static partial class SceneBuilders
         var card = go.AddComponent<PlayerCardInterface>();
         Button button = go.AddComponent<Button>();
         button.onClick.AddListener(card.PlayerCardClicked);
-        card.Set("handCount", PrefabText("PlayerHandCount", go.transform))
-            .Set("deckCount", PrefabText("PlayerDeckCount", go.transform))
-            .Set("staminaCount", PrefabText("PlayerStamina", go.transform))
-            .Set("playerName", PrefabText("PlayerName", go.transform))
-            .Set("avatarBackgroundGraphic", PrefabChild<Image>("AvatarBackground", go.transform))
+        card.Set("handCount", Wire.PrefabText("PlayerHandCount", go.transform))
+            .Set("deckCount", Wire.PrefabText("PlayerDeckCount", go.transform))
+            .Set("staminaCount", Wire.PrefabText("PlayerStamina", go.transform))
+            .Set("playerName", Wire.PrefabText("PlayerName", go.transform))
+            .Set("avatarBackgroundGraphic", Wire.PrefabChild<Image>("AvatarBackground", go.transform))
             .Set("avatarBackground", new Sprite { name = "AvatarBackground" })
-            .Set("avatarGraphic", PrefabChild<Image>("Avatar", go.transform))
+            .Set("avatarGraphic", Wire.PrefabChild<Image>("Avatar", go.transform))
             .Set("avatar", new Sprite { name = "Avatar" })
-            .Set("avatarIndicator", PrefabChild<Image>("AvatarIndicator", go.transform))
+            .Set("avatarIndicator", Wire.PrefabChild<Image>("AvatarIndicator", go.transform))
             .Set("button", button)
-            .Set("greenlight", PrefabChild<Image>("PlayerGreenlight", go.transform))
-            .Set("avatarFrame", PrefabChild<Image>("AvatarFrame", go.transform));
+            .Set("greenlight", Wire.PrefabChild<Image>("PlayerGreenlight", go.transform))
+            .Set("avatarFrame", Wire.PrefabChild<Image>("AvatarFrame", go.transform));
         return go;
     }
 
@@ -409,7 +361,6 @@ public static partial class SceneBuilders
         public readonly GameEvent handUpdated = Wire.Variable<GameEvent>("HandUpdated");
         public readonly GameEvent forceEndTurn = Wire.Variable<GameEvent>("ForceEndTurn");
         public readonly GameEvent turnEnded = Wire.Variable<GameEvent>("TurnEnded");
-        public readonly Material ally = new Material("Ally"), enemy = new Material("Enemy"), special = new Material("Special"), selected = new Material("Selected");
 
         public GameAssets() => selectedCardIndex.Value = -1;
 

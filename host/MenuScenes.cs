@@ -8,7 +8,6 @@ using TMPro;
 using Unity.Services.Lobbies;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class SceneBuilders
@@ -39,8 +38,8 @@ public static partial class SceneBuilders
 
     static void BuildMenu()
     {
-        Transform canvas = MenuSceneObjects();
-        Wire.Obj("MongoMapApi").AddComponent<MongoMapApi>();
+        Transform canvas = MenuCanvas();
+        Wire.Add<MongoMapApi>("MongoMapApi");
         Wire.Add<FusionServerController>("FusionServer").Set("serverNetworkRunner", ServerRunnerPrefab());
 
         GameObject clientPrefab = Engine.CreatePrefab("FusionClientController");
@@ -49,37 +48,37 @@ public static partial class SceneBuilders
         var menu = Wire.Add<MainMenuController>("MainMenu", canvas)
             .Set("playerNameField", Wire.Add<TMP_InputField>("PlayerNameField", canvas))
             .Set("fusionClientControllerPrefab", clientPrefab);
-        LabelledButton("EnterLobbyButton", canvas, "Enter Lobby").onClick.AddListener(menu.EnterLobby);
-        LabelledButton("QuickStartButton", canvas, "Quick Start").onClick.AddListener(menu.QuickStart);
-        LabelledButton("QuitButton", canvas, "Quit").onClick.AddListener(menu.QuitGame);
+        Wire.Button("EnterLobbyButton", canvas, "Enter Lobby").onClick.AddListener(menu.EnterLobby);
+        Wire.Button("QuickStartButton", canvas, "Quick Start").onClick.AddListener(menu.QuickStart);
+        Wire.Button("QuitButton", canvas, "Quit").onClick.AddListener(menu.QuitGame);
     }
 
     static void BuildLobbyMenu()
     {
-        Transform canvas = MenuSceneObjects();
+        Transform canvas = MenuCanvas();
         var lobbyMenu = Wire.Add<LobbyMenuController>("LobbyMenu", canvas)
             .Set("lobbyCodeField", Wire.Add<TMP_InputField>("LobbyCodeField", canvas));
-        LabelledButton("HostButton", canvas, "Host").onClick.AddListener(lobbyMenu.OnHostButtonClicked);
-        LabelledButton("JoinButton", canvas, "Join").onClick.AddListener(lobbyMenu.OnJoinButtonClicked);
-        LabelledButton("BackButton", canvas, "Back").onClick.AddListener(lobbyMenu.OnBackButtonClicked);
+        Wire.Button("HostButton", canvas, "Host").onClick.AddListener(lobbyMenu.OnHostButtonClicked);
+        Wire.Button("JoinButton", canvas, "Join").onClick.AddListener(lobbyMenu.OnJoinButtonClicked);
+        Wire.Button("BackButton", canvas, "Back").onClick.AddListener(lobbyMenu.OnBackButtonClicked);
     }
 
     static void BuildLobbySetting()
     {
-        Transform canvas = MenuSceneObjects();
-        Wire.Obj("MongoMapApi").AddComponent<MongoMapApi>();
+        Transform canvas = MenuCanvas();
+        Wire.Add<MongoMapApi>("MongoMapApi");
 
         // Map list tile: name and size labels; its button calls the tile's onClick.
         GameObject tilePrefab = Engine.CreatePrefab("MapListTile");
         var tile = tilePrefab.AddComponent<MapListTileController>()
-            .Set("mapName", MenuPrefabText("MapListTileName", tilePrefab.transform))
-            .Set("mapSize", MenuPrefabText("MapListTileSize", tilePrefab.transform));
+            .Set("mapName", Wire.PrefabText("MapListTileName", tilePrefab.transform))
+            .Set("mapSize", Wire.PrefabText("MapListTileSize", tilePrefab.transform));
         tilePrefab.AddComponent<Button>().onClick.AddListener(tile.onClick);
 
         // The controller hooks the back and host buttons itself (Start).
         Button host = Wire.Button("HostButton", canvas);
         var settings = Wire.Add<LobbySettingController>("LobbySetting", canvas)
-            .Set("backButton", LabelledButton("BackButton", canvas, "Back"))
+            .Set("backButton", Wire.Button("BackButton", canvas, "Back"))
             .Set("hostButton", host)
             .Set("hostButtonText", Wire.Text("HostButtonText", host.transform, "Host"))
             .Set("maxPlayerSlider", MenuSlider("MaxPlayerSlider", canvas, 1, 4))
@@ -87,18 +86,18 @@ public static partial class SceneBuilders
             .Set("maxTimelimitSlider", MenuSlider("TimeLimitSlider", canvas, 15, 120))
             .Set("selectedMapLabel", Wire.Text("SelectedMapLabel", canvas))
             .Set("mapListTileControllerPrefab", tile)
-            .Set("mapListContent", RectObj("MapListContent", canvas));
-        LabelledButton("MapListButton", canvas, "Maps").onClick.AddListener(settings.GenerateMapListContent);
+            .Set("mapListContent", Wire.Add<RectTransform>("MapListContent", canvas));
+        Wire.Button("MapListButton", canvas, "Maps").onClick.AddListener(settings.GenerateMapListContent);
     }
 
     static void BuildLobbyRoom()
     {
-        Transform canvas = MenuSceneObjects();
+        Transform canvas = MenuCanvas();
 
         GameObject cardPrefab = Engine.CreatePrefab("NameCard");
-        var nameCard = cardPrefab.AddComponent<NameLabelController>().Set("nameLabel", MenuPrefabText("NameLabel", cardPrefab.transform));
+        var nameCard = cardPrefab.AddComponent<NameLabelController>().Set("nameLabel", Wire.PrefabText("NameLabel", cardPrefab.transform));
         GameObject playerCardPrefab = Engine.CreatePrefab("PlayerCard");
-        var playerCard = playerCardPrefab.AddComponent<PlayerCardController>().Set("playerNameLabel", MenuPrefabText("PlayerNameLabel", playerCardPrefab.transform));
+        var playerCard = playerCardPrefab.AddComponent<PlayerCardController>().Set("playerNameLabel", Wire.PrefabText("PlayerNameLabel", playerCardPrefab.transform));
 
         var room = Wire.Add<LobbyRoomController>("LobbyRoom", canvas);
         var client = Wire.Add<FusionClientController>("FusionClient")
@@ -106,47 +105,44 @@ public static partial class SceneBuilders
             .Set("lobbyRoomController", room);
 
         // The controller hooks every button itself (Start).
-        Button ready = LabelledButton("ReadyButton", canvas, "Ready");
+        Button ready = Wire.Button("ReadyButton", canvas, "Ready");
         room.Set("playerCardParent", Wire.Obj("PlayerCards", canvas).transform)
             .Set("playerCardController", playerCard)
             .Set("spectatorCardParent", Wire.Obj("SpectatorCards", canvas).transform)
             .Set("spectatorCard", nameCard)
-            .Set("settingsButton", LabelledButton("SettingsButton", canvas, "Settings"))
-            .Set("leaveLobbyButton", LabelledButton("LeaveButton", canvas, "Leave"))
+            .Set("settingsButton", Wire.Button("SettingsButton", canvas, "Settings"))
+            .Set("leaveLobbyButton", Wire.Button("LeaveButton", canvas, "Leave"))
             .Set("readyCheckbutton", ready)
             .Set("readyCheckButtonImage", ready.gameObject.AddComponent<Image>())
-            .Set("startGameButton", LabelledButton("StartGameButton", canvas, "Start Game"))
+            .Set("startGameButton", Wire.Button("StartGameButton", canvas, "Start Game"))
             .Set("serverReadyGreenlight", Wire.Add<Image>("ReadyLight", canvas))
-            .Set("joinPlayers", LabelledButton("JoinPlayersButton", canvas, "Join Players"))
-            .Set("joinSpectators", LabelledButton("JoinSpectatorsButton", canvas, "Join Spectators"))
+            .Set("joinPlayers", Wire.Button("JoinPlayersButton", canvas, "Join Players"))
+            .Set("joinSpectators", Wire.Button("JoinSpectatorsButton", canvas, "Join Spectators"))
             .Set("fusionClientController", client)
             .Set("gameCode", Wire.Text("LobbyCodeText", canvas));
     }
 
     static void BuildGridMaker()
     {
-        Transform canvas = MenuSceneObjects(false);
-        Wire.Obj("MongoMapApi").AddComponent<MongoMapApi>();
-        Camera camera = Wire.Add<Camera>("Main Camera");
-        camera.tag = "MainCamera";
-        camera.orthographic = true;
-        camera.gameObject.AddComponent<CameraController>().Set("mouseDisplacement", new Vector2Reference());
+        Transform canvas = Wire.Canvas();
+        Wire.Add<MongoMapApi>("MongoMapApi");
+        Wire.MainCamera().gameObject.AddComponent<CameraController>().Set("mouseDisplacement", new Vector2Reference());
 
         // Cells (named Cell_x_y by GridController), walls (Wall_x_y, a GridCell too) and player cells.
         var mouseOver = Wire.Variable<GridCellVariable>("CurrentMouseOverGridCell");
         var clicked = Wire.Variable<GridCellVariable>("ClickedGridCell");
         Wire.Add<GridMakerController>("GridMaker")
-            .Set("gridCellPrefab", MakerCellPrefab<GridCell>("Cell", null, mouseOver, clicked))
-            .Set("wallPrefab", MakerCellPrefab<GridCell>("Wall", new Material("Wall"), mouseOver, clicked))
-            .Set("playerCellPrefab", MakerCellPrefab<GridCellPlayer>("PlayerCell", null, mouseOver, clicked));
+            .Set("gridCellPrefab", CellPrefab<GridCell>("Cell", null, mouseOver, clicked, null))
+            .Set("wallPrefab", CellPrefab<GridCell>("Wall", new Material("Wall"), mouseOver, clicked, null))
+            .Set("playerCellPrefab", CellPrefab<GridCellPlayer>("PlayerCell", null, mouseOver, clicked, null));
 
         // Edit panel: new map, name, size sliders, publish/save, clear, back.
         TMP_InputField mapName = Wire.Add<TMP_InputField>("MapNameField", canvas);
         Slider width = MenuSlider("WidthSlider", canvas, 2, 20, 4);
         Slider height = MenuSlider("HeightSlider", canvas, 2, 20, 4);
         Button publish = Wire.Button("PublishButton", canvas);
-        Button clear = LabelledButton("ClearButton", canvas, "Clear");
-        Button back = LabelledButton("BackButton", canvas, "Back");
+        Button clear = Wire.Button("ClearButton", canvas, "Clear");
+        Button back = Wire.Button("BackButton", canvas, "Back");
         var edit = Wire.Add<GridEditUIController>("GridEditUI", canvas)
             .Set("mapNameField", mapName)
             .Set("widthField", width)
@@ -157,7 +153,7 @@ public static partial class SceneBuilders
             .Set("publishButtonText", Wire.Text("PublishButtonText", publish.transform, GridMakerConstants.publish))
             .Set("widthLabel", Wire.Text("WidthLabel", canvas, "WIDTH: 4"))
             .Set("heightLabel", Wire.Text("HeightLabel", canvas, "HEIGHT: 4"));
-        LabelledButton("NewMapButton", canvas, "New Map").onClick.AddListener(edit.OnGenerateClicked);
+        Wire.Button("NewMapButton", canvas, "New Map").onClick.AddListener(edit.OnGenerateClicked);
         publish.onClick.AddListener(edit.OnPublishClicked);
         clear.onClick.AddListener(edit.OnDeleteClicked);
         back.onClick.AddListener(edit.OnBackClicked);
@@ -170,16 +166,16 @@ public static partial class SceneBuilders
         var tile = tilePrefab.AddComponent<ExistingMapUIController>();
         GameObject editButton = Engine.CreatePrefab("EditButton", tilePrefab.transform);
         editButton.AddComponent<Image>();
-        MenuPrefabText("EditButtonText", editButton.transform).text = GridMakerConstants.edit;
+        Wire.PrefabText("EditButtonText", editButton.transform).text = GridMakerConstants.edit;
         editButton.AddComponent<Button>().onClick.AddListener(tile.OnEditClicked);
         GameObject deleteButton = Engine.CreatePrefab("DeleteButton", tilePrefab.transform);
         deleteButton.AddComponent<Button>().onClick.AddListener(tile.OnDeleteClicked);
-        MenuPrefabText("DeleteButtonText", deleteButton.transform).text = "DELETE";
+        Wire.PrefabText("DeleteButtonText", deleteButton.transform).text = "DELETE";
         tile.Set("editButton", editButton.GetComponent<Button>())
-            .Set("mapNameText", MenuPrefabText("MapTileName", tilePrefab.transform))
-            .Set("mapHeightAndWidth", MenuPrefabText("MapTileSize", tilePrefab.transform));
+            .Set("mapNameText", Wire.PrefabText("MapTileName", tilePrefab.transform))
+            .Set("mapHeightAndWidth", Wire.PrefabText("MapTileSize", tilePrefab.transform));
         Wire.Add<MongoTemplateEditUIController>("MapList", canvas)
-            .Set("parent", RectObj("MapListContent", canvas))
+            .Set("parent", Wire.Add<RectTransform>("MapListContent", canvas))
             .Set("editTile", tile);
     }
 
@@ -233,19 +229,11 @@ public static partial class SceneBuilders
 
     // ---- scene parts ----
 
-    /// <summary>EventSystem (EventSystem.current), the Canvas and the lobby store every menu scene holds.</summary>
-    static Transform MenuSceneObjects(bool lobbyStore = true)
+    /// <summary>The lobby store, EventSystem and Canvas every lobby scene holds; returns the canvas.</summary>
+    static Transform MenuCanvas()
     {
-        EventSystem.current = Wire.Add<EventSystem>("EventSystem");
-        if (lobbyStore) Wire.Obj("LobbyRepository").AddComponent<LobbyRepository>();
-        return Wire.Add<Canvas>("Canvas").transform;
-    }
-
-    static Button LabelledButton(string name, Transform parent, string label)
-    {
-        Button b = Wire.Button(name, parent);
-        Wire.Text(name + "Label", b.transform, label);
-        return b;
+        Wire.Add<LobbyRepository>("LobbyRepository");
+        return Wire.Canvas();
     }
 
     static Slider MenuSlider(string name, Transform parent, float min, float max, float value = 0)
@@ -258,40 +246,5 @@ public static partial class SceneBuilders
         return s;
     }
 
-    static Transform RectObj(string name, Transform parent)
-    {
-        GameObject go = Wire.Obj(name, parent);
-        go.AddComponent<RectTransform>();
-        return go.transform;
-    }
-
-    static TextMeshProUGUI MenuPrefabText(string name, Transform parent) => Engine.CreatePrefab(name, parent).AddComponent<TextMeshProUGUI>();
-
-    static NetworkRunner ServerRunnerPrefab() => Engine.CreatePrefab("ServerNetworkRunner").AddComponent<NetworkRunner>();
-
-    /// <summary>An editor cell: mesh with the highlight materials (a plain cell shows none), hover visual, shared variables.</summary>
-    static T MakerCellPrefab<T>(string name, Material material, GridCellVariable mouseOver, GridCellVariable clicked) where T : GridCell
-    {
-        GameObject go = Engine.CreatePrefab(name);
-        MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = material;
-        GameObject hover = Engine.CreatePrefab("MouseOver", go.transform);
-        hover.AddComponent<MeshRenderer>().sharedMaterial = new Material("MouseOver");
-        hover.SetActive(false);
-        T cell = go.AddComponent<T>()
-            .Set("meshRenderer", renderer)
-            .Set("mouseoverVisual", hover)
-            .Set("allyVisual", new Material("Ally"))
-            .Set("enemyVisual", new Material("Enemy"))
-            .Set("specialVisual", new Material("Special"))
-            .Set("selectedVisual", new Material("Selected"))
-            .Set("nullVisual", material)
-            .Set("currentMouseOverGridCell", mouseOver)
-            .Set("clickedGridCell", clicked)
-            .Set("GridCellClicked", new UnityEngine.Events.UnityEvent());
-        if (cell is GridCellPlayer)
-            cell.Set("highlightVisual", Engine.CreatePrefab("Highlight", go.transform))
-                .Set("model", Engine.CreatePrefab("PlayerModel", go.transform));
-        return cell;
-    }
+    static NetworkRunner ServerRunnerPrefab() => Wire.PrefabChild<NetworkRunner>("ServerNetworkRunner");
 }

@@ -32,8 +32,8 @@ public class Entry_Default : IEntry
     }
 
     /// <summary>
-    /// Queued with the game's animations; a scene without a gameplay controller (the testing
-    /// scene) plays it on the character at once.
+    /// Queued with the game's animations; the testing scene, which has no gameplay controller,
+    /// runs it at once through TestingMainController.
     /// </summary>
     protected void PlayEntry()
     {
@@ -43,7 +43,7 @@ public class Entry_Default : IEntry
         }
         else
         {
-            controller.StartCoroutine(Entry());
+            TestingMainController.Instance.RunCoroutine(Entry());
         }
     }
 

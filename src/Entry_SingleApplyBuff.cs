@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Entry 2: plays the entry animation and, with a target, applies the buff set by SetBuffId to the
 /// unit there until the end of that unit owner's next turn.
@@ -20,16 +18,8 @@ public class Entry_SingleApplyBuff : Entry_Default
     {
         if (targetPositions != null && targetPositions.Length > 0)
         {
-            PathfindingController.UnitReferences target = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]);
-            Buff buff = target.BuffSystemReference?.ApplyBuff(buffId);
-            if (buff != null && target.WelbevexCharacterController != null)
-            {
-                buff.AddListener_OnGame(target.WelbevexCharacterController.Object.InputAuthority, BuffListenerType.TurnEndResolve);
-            }
-            else
-            {
-                Debug.LogError($"Buff {buffId} could not be applied on {targetPositions[0]}");
-            }
+            // Buff.InstantiateBuff ties a timed buff to the end of its holder owner's next turn.
+            PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(targetPositions[0]).BuffSystemReference.ApplyBuff(buffId);
         }
 
         PlayEntry();

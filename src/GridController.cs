@@ -161,16 +161,13 @@ public abstract class GridController : NetworkBehaviour
     protected void GeneratePlayerCells(GridPositionFusion[] cells)
     {
         playerReservedArray = new GridCellPlayer[cells.Length];
-        if (playerCellPrefab != null)
+        for (int i = 0; i < cells.Length; i++)
         {
-            for (int i = 0; i < cells.Length; i++)
-            {
-                GridCellPlayer cell = Instantiate(playerCellPrefab, transform);
-                cell.name = $"PlayerCell_{i}";
-                cell.transform.position = new GridPosition(cells[i]).GetWorldPosition();
-                cell.InitializeGridCell(cells[i].X, cells[i].Y);
-                playerReservedArray[i] = cell;
-            }
+            GridCellPlayer cell = Instantiate(playerCellPrefab, transform);
+            cell.name = $"PlayerCell_{i}";
+            cell.transform.position = new GridPosition(cells[i]).GetWorldPosition();
+            cell.InitializeGridCell(cells[i].X, cells[i].Y);
+            playerReservedArray[i] = cell;
         }
         localPlayerCellInstantiated = true;
     }

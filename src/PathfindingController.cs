@@ -86,14 +86,11 @@ public class PathfindingController : NetworkBehaviour
         }
 
         // Walls block the grid at once; WallSpawnOnGrid later adds their objects.
-        if (map.objectPositions != null)
+        foreach (GridPosition wall in map.objectPositions)
         {
-            foreach (GridPosition wall in map.objectPositions)
+            if (IsWithinMapBounds(wall))
             {
-                if (IsWithinMapBounds(wall))
-                {
-                    SetNode(wall, Occupant.Wall, default);
-                }
+                SetNode(wall, Occupant.Wall, default);
             }
         }
     }
@@ -283,7 +280,7 @@ public class PathfindingController : NetworkBehaviour
     public UnitReferences GetCharacterReferenceOnGridPositionPrimitive(GridPosition gp)
     {
         UnitReferences references = new UnitReferences();
-        if (GetOccupantOnGridPrimitive(gp) != Occupant.Character || !IsWithinMapBounds(gp))
+        if (GetOccupantOnGridPrimitive(gp) != Occupant.Character)
         {
             return references;
         }

@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Id 3005: the player's next card is countered. The buff ends once it has countered one.
 /// </summary>

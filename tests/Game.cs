@@ -35,18 +35,15 @@ public static class Game
     // ---- the game scene (tests-game) ----
 
     /// <summary>
-    /// A 2-player match as the host plays it: the server session (--server), this machine's client joins it as player 1
-    /// (as FusionClientController joins), `remote join Bob 2` joins player 2 as the lobby host. With bobReady Bob is
-    /// ready (player 1's bench-warmer turn ends at once) and ends his bench-warmer turn: it is player 1's first card turn.
+    /// A 2-player match as the host plays it (job 5's path): the server session (--server), Alice hosts a lobby that Bob
+    /// joins, both ready, Alice starts the game (her client joins as player 1), Bob's machine joins as player 2. With
+    /// bobReady Bob is ready (Alice's bench-warmer turn ends at once) and ends his bench-warmer turn: it is Alice's first
+    /// card turn.
     /// </summary>
     public static void StartMatch(bool bobReady = true)
     {
-        Start("menu");
-        SceneBuilders.StartServer();
-        NetworkRunner client = UnityEngine.Object.Instantiate(SceneBuilders.RunnerPrefab());
-        client.ProvideInput = true;
-        client.StartGame(new StartGameArgs { GameMode = GameMode.Client, SessionProperties = FusionServerCustomProperties.GetDefaultServerProperties(), DisableClientSessionCreation = true });
-        Do("remote join Bob 2");
+        LobbyJobTests.HostLobby("Alice", server: true);
+        Do("lobby join Bob", "lobby Bob ready", "click ReadyButton", "wait 1.1", "click StartGameButton", "remote join Bob", "wait 0.1");
         if (bobReady) Do("remote Bob ready", "remote Bob endturn", "wait 3");
     }
 

@@ -22,7 +22,7 @@ public class GameJobTests
         Assert.All(units, u => Assert.Contains(u.CharacterId, StaticGameProperties.PREGAME_UNIT_IDS));
         Assert.Equal(1, Game.Main.CurrentTurnCycle);
         string screen = Game.Screen();
-        Assert.Contains("PlayerName: \"[Player:1]Guest\"", screen);
+        Assert.Contains("PlayerName: \"[Player:1]Alice\"", screen);
         Assert.Contains("PlayerName: \"[Player:2]Bob\"", screen);
     }
 
@@ -82,7 +82,7 @@ public class GameJobTests
         Assert.DoesNotContain("LogText", Game.Screen());
         Game.Do("key u");
         Assert.Contains("[Command] Spawning Unit (ID= 16 ) on pos 2, 3", Engine.Find("LogText").GetComponent<TMPro.TMP_Text>().text);
-        Assert.Contains("LeaveLabel: \"Return to menu\"", Game.Screen());
+        Assert.Contains("LeaveButtonLabel: \"Return to menu\"", Game.Screen());
         Game.Click("LeaveButton");
         Assert.DoesNotContain(NetworkRunner.Instances, r => r.IsRunning);
     }

@@ -209,11 +209,12 @@ public class LobbyJobTests
     {
         HostLobby("Alice");
         Member("lobby join Bob");
+        string id = LobbyRepository.Instance.GetLobby().Id;
 
         Game.Do("click LeaveButton");
 
         Assert.Equal("scene menu", Scene());
-        Assert.StartsWith("error: Lobby not found", Game.Do("lobby Bob ready"));
+        Assert.ThrowsAny<System.Exception>(() => LobbyService.Instance.GetLobbyAsync(id).Result);
     }
 
     [Fact]
