@@ -19,7 +19,7 @@ namespace Fusion
     }
 
     [Flags]
-    public enum RpcSources { StateAuthority = 1, InputAuthority = 2, Proxies = 4, All = 7 }
+    public enum RpcSources { StateAuthority = 1, InputAuthority = 2, All = 7 }
 
     [Flags]
     public enum RpcTargets { StateAuthority = 1, InputAuthority = 2, Proxies = 4, All = 7 }
@@ -28,20 +28,12 @@ namespace Fusion
     [AttributeUsage(AttributeTargets.Method)]
     public class RpcAttribute : Attribute
     {
-        public RpcSources Sources { get; }
-        public RpcTargets Targets { get; }
         public bool InvokeResim { get; set; }
 
-        public RpcAttribute(RpcSources sources, RpcTargets targets) { Sources = sources; Targets = targets; }
+        public RpcAttribute(RpcSources sources, RpcTargets targets) { }
     }
 
     /// <summary>Marks the parameter naming the one player an RPC is sent to.</summary>
     [AttributeUsage(AttributeTargets.Parameter)]
     public class RpcTargetAttribute : Attribute { }
-
-    /// <summary>Who sent an RPC; an RPC taking it is a plain call here, so its caller fills it in.</summary>
-    public struct RpcInfo
-    {
-        public PlayerRef Source;
-    }
 }

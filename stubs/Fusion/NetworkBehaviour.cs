@@ -31,7 +31,6 @@ namespace Fusion
         }
 
         public virtual void Spawned() { }
-        public virtual void Despawned(NetworkRunner runner, bool hasState) { }
 
         /// <summary>This tick's input of the object's input authority, as its runner's OnInput set it.</summary>
         public bool GetInput<T>(out T input) where T : struct, INetworkInput

@@ -53,11 +53,9 @@ namespace Fusion
         public static IReadOnlyList<NetworkRunner> Instances => _instances.Where(r => r != null).ToList();
 
         public bool ProvideInput { get; set; }
-        public GameMode GameMode { get; private set; }
         public bool IsRunning { get; private set; }
         public bool IsShutdown { get; private set; }
         public bool IsServer => IsRunning && _server == this;
-        public bool IsClient => IsRunning && GameMode != GameMode.Server;
         public SessionInfo SessionInfo => _server?._session;
         /// <summary>The first player that joined through a runner of this process, the same for every runner of the session.</summary>
         public PlayerRef LocalPlayer => _server != null ? _server._localPlayer : PlayerRef.None;
@@ -88,11 +86,6 @@ namespace Fusion
             }
         }
 
-        public void RemoveCallbacks(params INetworkRunnerCallbacks[] callbacks)
-        {
-            foreach (var callback in callbacks) _callbacks.Remove(callback);
-        }
-
         /// <summary>
         /// Completes at once. Host/Server open a session (a Host joins it as its first player);
         /// a Client joins the session of this process named by SessionName, or else the first whose
@@ -101,12 +94,11 @@ namespace Fusion
         public Task<StartGameResult> StartGame(StartGameArgs args)
         {
             if (IsRunning || IsShutdown) return Task.FromResult(new StartGameResult { Ok = false, ShutdownReason = ShutdownReason.Error });
-            GameMode = args.GameMode;
             DontDestroyOnLoad(gameObject);
             foreach (var behaviour in GetComponentsInChildren<SimulationBehaviour>(true)) behaviour.Runner = this;
             AddCallbacks(GetComponentsInChildren<INetworkRunnerCallbacks>(true));
 
-            if (GameMode == GameMode.Client)
+            if (args.GameMode == GameMode.Client)
             {
                 NetworkRunner server = FindSession(args);
                 if (server == null)
@@ -135,7 +127,7 @@ namespace Fusion
             IsRunning = true;
             // A Host, or a dedicated server alone, loads its scene now; a Server in a process that
             // also plays loads it when its first client joins.
-            if (GameMode == GameMode.Host) Join(this);
+            if (args.GameMode == GameMode.Host) Join(this);
             else if (Application.isBatchMode) LoadNetworkScene();
             return Task.FromResult(new StartGameResult { Ok = true });
         }
@@ -175,17 +167,13 @@ namespace Fusion
             return obj;
         }
 
-        /// <summary>Despawned() on its behaviours, then the object is destroyed.</summary>
+        /// <summary>Its behaviours stop receiving runner callbacks, then the object is destroyed.</summary>
         public void Despawn(NetworkObject obj)
         {
             NetworkRunner server = _server;
             if (obj == null || server == null || !server._objects.Remove(obj)) return;
             foreach (NetworkBehaviour behaviour in obj.Behaviours)
-            {
-                if (behaviour == null) continue;
-                behaviour.Despawned(server, true);
-                if (behaviour is INetworkRunnerCallbacks callback) server.RemoveCallbacks(callback);
-            }
+                if (behaviour is INetworkRunnerCallbacks callback) server._callbacks.Remove(callback);
             obj.Runner = null;
             Destroy(obj.gameObject);
         }
@@ -222,7 +210,6 @@ namespace Fusion
                 foreach (var obj in _objects.ToArray())
                 {
                     if (obj == null) continue;
-                    foreach (var behaviour in obj.Behaviours) if (behaviour != null) behaviour.Despawned(this, false);
                     obj.Runner = null;
                     Destroy(obj.gameObject);
                 }
@@ -338,7 +325,7 @@ namespace Fusion
         }
 
         // Once the network scene is built, its NetworkObjects are spawned in scene order.
-        private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        private void OnSceneLoaded(Scene scene)
         {
             if (!IsServer || _loadingScene != scene.buildIndex) return;
             _loadingScene = null;
@@ -354,7 +341,7 @@ namespace Fusion
             obj.Id = new NetworkId { Raw = ++_lastId };
             obj.Runner = this;
             // Its behaviours are those on it and its children, up to a nested NetworkObject.
-            obj.Behaviours = obj.GetComponentsInChildren<NetworkBehaviour>(true).Where(b => b.GetComponentInParent<NetworkObject>() == obj).ToArray();
+            obj.Behaviours = obj.GetComponentsInChildren<NetworkBehaviour>(true).Where(b => b.gameObject.GetComponentInParent<NetworkObject>() == obj).ToArray();
             foreach (var behaviour in obj.Behaviours)
             {
                 behaviour.Object = obj;

@@ -11,5 +11,5 @@ namespace Fusion.Sockets
         public override string ToString() => $"{Ip}:{Port}";
     }
 
-    public enum NetConnectFailedReason { Timeout, ServerFull, ServerRefused }
+    public enum NetConnectFailedReason { }
 }

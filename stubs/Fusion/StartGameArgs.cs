@@ -11,7 +11,7 @@ namespace Fusion
 
     public enum ShutdownReason { Ok, Error, GameNotFound, ServerInRoom, DisconnectedByPluginLogic }
 
-    public enum SessionLobby { ClientServer, Shared, Custom }
+    public enum SessionLobby { ClientServer, Custom }
 
     public class StartGameArgs
     {
@@ -37,7 +37,7 @@ namespace Fusion
     /// <summary>A session property value: an int, string or bool.</summary>
     public class SessionProperty
     {
-        public object PropertyValue { get; private set; }
+        private object PropertyValue { get; set; }
 
         public static implicit operator SessionProperty(int value) => new SessionProperty { PropertyValue = value };
         public static implicit operator SessionProperty(string value) => new SessionProperty { PropertyValue = value };
@@ -57,7 +57,7 @@ namespace Fusion
         }
 
         public string Name { get; }
-        public IReadOnlyDictionary<string, SessionProperty> Properties { get; }
+        internal IReadOnlyDictionary<string, SessionProperty> Properties { get; }
     }
 
     /// <summary>Scene manager component named by StartGameArgs; the runner loads its scenes through SceneManager.LoadScene.</summary>
@@ -97,8 +97,6 @@ namespace Fusion
     public static class Log
     {
         public static void Debug(object message) => UnityEngine.Debug.Log(message);
-        public static void Info(object message) => UnityEngine.Debug.Log(message);
         public static void Warn(object message) => UnityEngine.Debug.LogWarning(message);
-        public static void Error(object message) => UnityEngine.Debug.LogError(message);
     }
 }

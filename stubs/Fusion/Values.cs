@@ -10,10 +10,9 @@ namespace Fusion
     public interface INetworkInput : INetworkStruct { }
 
     /// <summary>A player of the session. Players are numbered from 1; None is 0.</summary>
-    public struct PlayerRef : IEquatable<PlayerRef>
+    public struct PlayerRef
     {
         public int RawEncoded { get; private set; }
-        public int PlayerId => RawEncoded;
         public bool IsValid => RawEncoded > 0;
         public static PlayerRef None => default;
 
@@ -21,21 +20,19 @@ namespace Fusion
         public static implicit operator int(PlayerRef player) => player.RawEncoded;
         public static bool operator ==(PlayerRef a, PlayerRef b) => a.RawEncoded == b.RawEncoded;
         public static bool operator !=(PlayerRef a, PlayerRef b) => a.RawEncoded != b.RawEncoded;
-        public bool Equals(PlayerRef other) => RawEncoded == other.RawEncoded;
-        public override bool Equals(object obj) => obj is PlayerRef other && Equals(other);
+        public override bool Equals(object obj) => obj is PlayerRef other && RawEncoded == other.RawEncoded;
         public override int GetHashCode() => RawEncoded;
         public override string ToString() => RawEncoded == 0 ? "[Player:None]" : $"[Player:{RawEncoded}]";
     }
 
     /// <summary>A bool that may be stored in networked state.</summary>
-    public struct NetworkBool : IEquatable<NetworkBool>
+    public struct NetworkBool
     {
         private bool _value;
 
         public static implicit operator NetworkBool(bool value) => new NetworkBool { _value = value };
         public static implicit operator bool(NetworkBool value) => value._value;
-        public bool Equals(NetworkBool other) => _value == other._value;
-        public override bool Equals(object obj) => obj is NetworkBool other && Equals(other);
+        public override bool Equals(object obj) => obj is NetworkBool other && _value == other._value;
         public override int GetHashCode() => _value.GetHashCode();
         public override string ToString() => _value.ToString();
     }
@@ -45,7 +42,7 @@ namespace Fusion
     public struct _128 { }
 
     /// <summary>A string of at most as many characters as its size marker says (longer ones are cut).</summary>
-    public struct NetworkString<TSize> : IEquatable<NetworkString<TSize>> where TSize : struct
+    public struct NetworkString<TSize> where TSize : struct
     {
         private static readonly int Capacity = int.Parse(typeof(TSize).Name.Substring(1));
         private string _value;
@@ -63,28 +60,19 @@ namespace Fusion
 
         public static implicit operator NetworkString<TSize>(string value) => new NetworkString<TSize>(value);
         public static implicit operator string(NetworkString<TSize> value) => value.Value;
-        public static bool operator ==(NetworkString<TSize> a, NetworkString<TSize> b) => a.Value == b.Value;
-        public static bool operator !=(NetworkString<TSize> a, NetworkString<TSize> b) => a.Value != b.Value;
-        public static bool operator ==(NetworkString<TSize> a, string b) => a.Value == (b ?? "");
-        public static bool operator !=(NetworkString<TSize> a, string b) => a.Value != (b ?? "");
-        public static bool operator ==(string a, NetworkString<TSize> b) => (a ?? "") == b.Value;
-        public static bool operator !=(string a, NetworkString<TSize> b) => (a ?? "") != b.Value;
-        public bool Equals(NetworkString<TSize> other) => Value == other.Value;
-        public override bool Equals(object obj) => obj is NetworkString<TSize> other && Equals(other);
+        public override bool Equals(object obj) => obj is NetworkString<TSize> other && Value == other.Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value;
     }
 
     /// <summary>Identifies a spawned NetworkObject within its session; 0 is invalid.</summary>
-    public struct NetworkId : IEquatable<NetworkId>
+    public struct NetworkId
     {
         public uint Raw;
-        public bool IsValid => Raw != 0;
 
         public static bool operator ==(NetworkId a, NetworkId b) => a.Raw == b.Raw;
         public static bool operator !=(NetworkId a, NetworkId b) => a.Raw != b.Raw;
-        public bool Equals(NetworkId other) => Raw == other.Raw;
-        public override bool Equals(object obj) => obj is NetworkId other && Equals(other);
+        public override bool Equals(object obj) => obj is NetworkId other && Raw == other.Raw;
         public override int GetHashCode() => (int)Raw;
         public override string ToString() => $"[Id:{Raw}]";
     }
@@ -105,7 +93,6 @@ namespace Fusion
         }
 
         public bool Expired(NetworkRunner runner) => IsRunning && runner.Tick >= _targetTick;
-        public bool ExpiredOrNotRunning(NetworkRunner runner) => !IsRunning || Expired(runner);
 
         public float? RemainingTime(NetworkRunner runner)
         {

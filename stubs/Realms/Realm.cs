@@ -31,11 +31,11 @@ namespace Realms
         private DateTime? fileStamp;
         private bool inWrite;
 
-        public RealmConfiguration Config { get; }
+        private readonly RealmConfiguration config;
 
         private Realm(RealmConfiguration config)
         {
-            Config = config;
+            this.config = config;
             if (File.Exists(config.DatabasePath))
             {
                 JsonObject root = JsonNode.Parse(File.ReadAllText(config.DatabasePath)).AsObject();
@@ -90,13 +90,12 @@ namespace Realms
                 CopyValues(obj, stored);
                 return stored;
             }
-            obj.IsManaged = true;
             obj.IsValid = true;
             list.Add(obj);
             return obj;
         }
 
-        /// <summary>Deletes a stored object (inside Write); it stays managed but is no longer valid.</summary>
+        /// <summary>Deletes a stored object (inside Write); it is no longer valid.</summary>
         public void Remove(RealmObject obj)
         {
             EnsureInWrite();
@@ -109,7 +108,7 @@ namespace Realms
         }
 
         /// <summary>Runs the changes, then saves the realm's file.</summary>
-        public void Write(Action action)
+        private void Write(Action action)
         {
             if (inWrite) throw new InvalidOperationException("The realm is already in a write transaction");
             inWrite = true;
@@ -140,7 +139,6 @@ namespace Realms
                 loaded = node.Deserialize<List<T>>(jsonOptions);
             }
             loaded = loaded ?? new List<T>();
-            foreach (T obj in loaded) obj.IsManaged = true;
             objects[typeof(T)] = loaded;
             return loaded;
         }
@@ -156,7 +154,7 @@ namespace Realms
             {
                 root[SchemaName(pair.Key)] = JsonSerializer.SerializeToNode(pair.Value, pair.Value.GetType(), jsonOptions);
             }
-            string path = Config.DatabasePath;
+            string path = config.DatabasePath;
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             string temp = path + ".tmp";
             File.WriteAllText(temp, root.ToJsonString(jsonOptions));

@@ -1,13 +1,10 @@
-// Stand-in for the Realm database (object model): plain objects; a realm marks them managed when added and invalid when removed.
+// Stand-in for the Realm database (object model): plain objects; a realm marks them invalid when removed.
 using System.Text.Json.Serialization;
 
 namespace Realms
 {
     public abstract class RealmObjectBase
     {
-        /// <summary>True once the object belongs to a realm.</summary>
-        [JsonIgnore] public bool IsManaged { get; internal set; }
-
         /// <summary>False once the object was removed from its realm; unmanaged objects are valid.</summary>
         [JsonIgnore] public bool IsValid { get; internal set; } = true;
     }

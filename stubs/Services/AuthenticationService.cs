@@ -23,8 +23,6 @@ namespace Unity.Services.Authentication
         /// <summary>Null until the first sign-in.</summary>
         public string PlayerId { get; private set; }
 
-        public bool IsSignedIn => PlayerId != null;
-
         /// <summary>
         /// Each call signs in as a new anonymous player (a new PlayerId), then raises SignedIn.
         /// </summary>

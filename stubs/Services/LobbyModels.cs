@@ -9,7 +9,7 @@ namespace Unity.Services.Lobbies.Models
         public string Id { get; internal set; }
         public string LobbyCode { get; internal set; }
         public string Name { get; internal set; }
-        public int MaxPlayers { get; internal set; }
+        internal int MaxPlayers { get; set; }
         public string HostId { get; internal set; }
         public List<Player> Players { get; internal set; } = new List<Player>();
         public Dictionary<string, DataObject> Data { get; internal set; } = new Dictionary<string, DataObject>();
@@ -29,13 +29,8 @@ namespace Unity.Services.Lobbies.Models
     {
         public enum VisibilityOptions { Public, Member, Private }
 
-        public DataObject(VisibilityOptions visibility, string value)
-        {
-            Visibility = visibility;
-            Value = value;
-        }
+        public DataObject(VisibilityOptions visibility, string value) { Value = value; }
 
-        public VisibilityOptions Visibility { get; }
         public string Value { get; }
     }
 
@@ -43,13 +38,8 @@ namespace Unity.Services.Lobbies.Models
     {
         public enum VisibilityOptions { Public }
 
-        public PlayerDataObject(VisibilityOptions visibility, string value)
-        {
-            Visibility = visibility;
-            Value = value;
-        }
+        public PlayerDataObject(VisibilityOptions visibility, string value) { Value = value; }
 
-        public VisibilityOptions Visibility { get; }
         public string Value { get; }
     }
 

@@ -45,11 +45,9 @@ namespace UnityEngine
 
         internal static bool DefaultBatchMode => Array.Exists(Environment.GetCommandLineArgs(), a => a == "-batchmode");
 
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>Set by Quit; Engine.Run stops after the command that quit (Engine.QuitRequested).</summary>
+        /// <summary>Set by Quit; read through Engine.QuitRequested (the host stops after the command that quit).</summary>
         internal static bool quitRequested;
 
         public static void Quit()
@@ -60,7 +58,5 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) PlayerLoop.Send(mb, "OnApplicationQuit");
         }
-
-        public static void Quit(int exitCode) => Quit();
     }
 }

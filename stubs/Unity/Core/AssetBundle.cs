@@ -23,12 +23,10 @@ namespace UnityEngine
             return new AssetBundle { name = Path.GetFileNameWithoutExtension(path), typeNames = lines };
         }
 
-        public Object[] LoadAllAssets() => LoadAllAssets<Object>();
-
-        /// <summary>GameObject (or Object): one prefab named after the file with the listed components; other types: none.</summary>
+        /// <summary>GameObject: one prefab named after the file with the listed components; other types: none.</summary>
         public T[] LoadAllAssets<T>() where T : Object
         {
-            if (typeof(T) != typeof(GameObject) && typeof(T) != typeof(Object)) return new T[0];
+            if (typeof(T) != typeof(GameObject)) return new T[0];
             GameObject prefab = Engine.CreatePrefab(name);
             foreach (string n in typeNames)
             {

@@ -47,7 +47,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs frames for that much simulated time.</summary>
-        public static void Wait(float seconds)
+        private static void Wait(float seconds)
         {
             int frames = (int)Math.Ceiling(seconds / PlayerLoop.Step - 1e-4);
             for (int i = 0; i < frames; i++) Frame();
@@ -81,18 +81,6 @@ namespace UnityEngine
             if (dataPath != null) Application.persistentDataPath = dataPath;
             PlayerPrefs.Reload();
             OnReset?.Invoke();
-        }
-
-        /// <summary>The typed-command loop: one command a line until end of input or quit.</summary>
-        public static void Run(TextReader input, TextWriter output)
-        {
-            Install();
-            string line;
-            while (!QuitRequested && (line = input.ReadLine()) != null)
-            {
-                output.Write(Command(line));
-                output.Flush();
-            }
         }
 
         /// <summary>Puts the loop's SynchronizationContext on the calling thread (Engine calls, scene loads, awakening scripts).</summary>
@@ -248,9 +236,6 @@ namespace UnityEngine
             return button >= 0;
         }
 
-        private static PointerEventData Pointer(GameObject go) =>
-            new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = Input.mousePosition, pointerEnter = go, pointerPress = go, pointerClick = go };
-
         /// <summary>Calls the OnMouse... messages the object's enabled scripts declare; false if none does.</summary>
         private static bool SendMouse(GameObject go, params string[] messages)
         {
@@ -264,7 +249,7 @@ namespace UnityEngine
         private static T[] Handlers<T>(GameObject go) where T : class =>
             go.GetComponents<T>().Where(h => (h as Behaviour)?.isActiveAndEnabled ?? true).ToArray();
 
-        /// <summary>An interactable Button's onClick (on the object or its nearest parent with a click handler), else IPointerClickHandler; plus OnMouseDown/Up/UpAsButton.</summary>
+        /// <summary>An interactable Button's onClick (on the object or its nearest parent with one); plus OnMouseDown/Up/UpAsButton.</summary>
         private static void Click(GameObject go, StringBuilder output)
         {
             bool any = SendMouse(go, "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton");
@@ -275,12 +260,6 @@ namespace UnityEngine
                 {
                     if (b.IsInteractable()) b.onClick.Invoke();
                     else output.AppendLine($"{go.name} is not interactable");
-                    return;
-                }
-                IPointerClickHandler[] handlers = Handlers<IPointerClickHandler>(t.gameObject);
-                if (handlers.Length > 0)
-                {
-                    foreach (IPointerClickHandler h in handlers) h.OnPointerClick(Pointer(go));
                     return;
                 }
             }
@@ -294,7 +273,7 @@ namespace UnityEngine
             if (hovered == go) return;
             hovered = go;
             for (Transform t = go.transform; t != null; t = t.parent)
-                foreach (IPointerEnterHandler h in Handlers<IPointerEnterHandler>(t.gameObject)) h.OnPointerEnter(Pointer(go));
+                foreach (IPointerEnterHandler h in Handlers<IPointerEnterHandler>(t.gameObject)) h.OnPointerEnter(new PointerEventData());
             SendMouse(go, "OnMouseEnter");
         }
 
@@ -304,7 +283,7 @@ namespace UnityEngine
             hovered = null;
             if (go == null) return;
             for (Transform t = go.transform; t != null; t = t.parent)
-                foreach (IPointerExitHandler h in Handlers<IPointerExitHandler>(t.gameObject)) h.OnPointerExit(Pointer(go));
+                foreach (IPointerExitHandler h in Handlers<IPointerExitHandler>(t.gameObject)) h.OnPointerExit(new PointerEventData());
             SendMouse(go, "OnMouseExit");
         }
 
@@ -384,14 +363,6 @@ namespace UnityEngine
         public override void Post(SendOrPostCallback d, object state)
         {
             lock (queue) queue.Enqueue((d, state));
-        }
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == thread) { d(state); return; }
-            using var done = new ManualResetEventSlim();
-            Post(s => { try { d(s); } finally { done.Set(); } }, state);
-            done.Wait();
         }
 
         public override SynchronizationContext CreateCopy() => this;

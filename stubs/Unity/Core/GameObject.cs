@@ -12,14 +12,8 @@ namespace UnityEngine
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
 
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { PlayerLoop.AddRoot(this); }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         /// <summary>Bare object: not registered as a scene root (prefabs, clones under construction).</summary>
         internal GameObject(string name, bool asset)
@@ -32,10 +26,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool CompareTag(string t) => tag == t;
-
-        public bool activeSelf => activeSelfValue;
 
         public bool activeInHierarchy
         {
@@ -82,8 +72,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -120,13 +108,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
 
         /// <summary>Active scene object by name, or by a path "A/B" of names.</summary>

@@ -24,11 +24,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
 
         /// <summary>Screen pixels, origin bottom left; starts at the centre of a 1920x1080 screen.</summary>
         public static Vector3 mousePosition => mouse;
@@ -45,8 +42,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         // ---- fed by Engine ----
 

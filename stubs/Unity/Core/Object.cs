@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value ?? ""; }
 
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -45,9 +43,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloner.Instantiate(original, null, true, position, rotation);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Instantiate(original, parent, true, position, rotation);
-
         // ---- Destroy: at the end of the frame (or after t seconds) ----
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
@@ -56,11 +51,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             PlayerLoop.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);
         }
 
         /// <summary>Keeps the object's root through single-mode scene loads.</summary>

@@ -174,9 +174,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return Now >= c.resumeAt - 1e-5;
                 case Coroutine child: return child.done;
-                case CustomYieldInstruction y:
-                    try { return !y.keepWaiting; }
-                    catch (Exception e) { Debug.LogException(e); return true; }
                 default: return true;
             }
         }
@@ -198,7 +195,7 @@ namespace UnityEngine
                 return;
             }
             object y = c.routine.Current;
-            if (y is IEnumerator e && !(y is CustomYieldInstruction)) y = c.owner.StartCoroutine(e);
+            if (y is IEnumerator e) y = c.owner.StartCoroutine(e);
             c.waitingFor = y;
             if (y is WaitForSeconds w2) c.resumeAt = Now + w2.seconds;
             if (y is Coroutine child && !child.done) child.waiters.Add(c);

@@ -1,63 +1,43 @@
 // Stand-in for the Unity engine: UnityEngine.SceneManagement; scenes are builders registered with Engine.RegisterScene.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get; internal set; }
-        public int handle => buildIndex + 1;
-        public bool IsValid() => name != null && buildIndex >= 0;
-
-        public bool Equals(Scene other) => name == other.name && buildIndex == other.buildIndex;
-        public override bool Equals(object obj) => obj is Scene s && Equals(s);
-        public override int GetHashCode() => buildIndex;
-        public static bool operator ==(Scene a, Scene b) => a.Equals(b);
-        public static bool operator !=(Scene a, Scene b) => !a.Equals(b);
     }
 
     public static class SceneManager
     {
         private static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
         private static Scene active = new Scene { name = "", buildIndex = -1 };
-        private static readonly List<(int index, LoadSceneMode mode)> pending = new List<(int, LoadSceneMode)>();
+        private static readonly List<int> pending = new List<int>();
 
-        /// <summary>Raised after a scene's objects are built and awake, before their Start.</summary>
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCountInBuildSettings => scenes.Count;
+        /// <summary>Raised after a scene's objects are built and awake, before their Start (the network stand-in spawns its scene objects then).</summary>
+        internal static event Action<Scene> sceneLoaded;
 
         public static Scene GetActiveScene() => active;
 
-        public static Scene GetSceneByBuildIndex(int index) =>
-            scenes.TryGetValue(index, out var s) ? new Scene { name = s.name, buildIndex = index, isLoaded = active.buildIndex == index } : new Scene { buildIndex = -1 };
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
             foreach (var s in scenes)
-                if (s.Value.name == sceneName) { LoadScene(s.Key, mode); return; }
+                if (s.Value.name == sceneName) { LoadScene(s.Key); return; }
             Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings.");
         }
 
-        /// <summary>Outside a frame (host, tests) the scene loads at once; inside a frame or command, at the end of that frame, as Unity loads it on the next frame.</summary>
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
+        /// <summary>Single mode. Outside a frame (host, tests) the scene loads at once; inside a frame or command, at the end of that frame, as Unity loads it on the next frame.</summary>
+        public static void LoadScene(int sceneBuildIndex)
         {
             if (!scenes.ContainsKey(sceneBuildIndex))
             {
                 Debug.LogError($"Scene with build index {sceneBuildIndex} couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            if (PlayerLoop.inFrame || Engine.commandDepth > 0) pending.Add((sceneBuildIndex, mode));
-            else LoadNow(sceneBuildIndex, mode);
+            if (PlayerLoop.inFrame || Engine.commandDepth > 0) pending.Add(sceneBuildIndex);
+            else LoadNow(sceneBuildIndex);
         }
 
         internal static void Register(int buildIndex, string name, Action build) => scenes[buildIndex] = (name, build);
@@ -66,24 +46,23 @@ namespace UnityEngine.SceneManagement
         {
             while (pending.Count > 0)
             {
-                var p = pending[0];
+                int index = pending[0];
                 pending.RemoveAt(0);
-                LoadNow(p.index, p.mode);
+                LoadNow(index);
             }
         }
 
-        private static void LoadNow(int index, LoadSceneMode mode)
+        private static void LoadNow(int index)
         {
             var (name, build) = scenes[index];
-            if (mode == LoadSceneMode.Single) PlayerLoop.DestroySceneObjects(false);
-            var scene = new Scene { name = name, buildIndex = index, isLoaded = true };
-            if (mode == LoadSceneMode.Single) active = scene;
+            PlayerLoop.DestroySceneObjects(false);
+            active = new Scene { name = name, buildIndex = index };
             PlayerLoop.suspend++;
             try { build?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { PlayerLoop.suspend--; }
             PlayerLoop.RefreshAll();
-            sceneLoaded?.Invoke(scene, mode);
+            sceneLoaded?.Invoke(active);
         }
 
         internal static void Reset()

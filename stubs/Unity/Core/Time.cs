@@ -4,12 +4,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time => (float)PlayerLoop.Now;
-        public static float fixedTime => (float)PlayerLoop.Now;
-        public static float unscaledTime => (float)PlayerLoop.Now;
-        public static float realtimeSinceStartup => (float)PlayerLoop.Now;
         public static float deltaTime => PlayerLoop.Step;
-        public static float unscaledDeltaTime => PlayerLoop.Step;
         public static float fixedDeltaTime => PlayerLoop.Step;
-        public static int frameCount => PlayerLoop.frame;
     }
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Vector3 localPositionValue = Vector3.zero;
@@ -14,9 +12,7 @@ namespace UnityEngine
         internal Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
         public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
-        public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
         public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue = Quaternion.Euler(value); }
 
         public Vector3 position
@@ -52,37 +48,12 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Mul(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
             this.position = position;
             this.rotation = rotation;
         }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir, worldUp);
-        }
-        public void LookAt(Transform target) => LookAt(target.position);
-
         // ---- hierarchy ----
 
         public Transform parent { get => parentValue; set => SetParent(value); }
@@ -97,8 +68,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         /// <summary>Children in order; a copy, so the loop may destroy or move them.</summary>
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -149,16 +118,9 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-                if (t == p) return true;
-            return false;
-        }
 
         private List<Transform> Siblings => parentValue != null ? parentValue.children : PlayerLoop.RootTransforms;
 
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
@@ -167,13 +129,7 @@ namespace UnityEngine
             list.Insert(System.Math.Max(0, System.Math.Min(index, list.Count)), this);
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray()) c.SetParent(null);
-        }
 
         /// <summary>Puts a RectTransform in this Transform's place (AddComponent&lt;RectTransform&gt;).</summary>
         internal RectTransform ReplaceWithRect()
@@ -199,25 +155,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>UI transform: the rectangle's size and anchored position (state only, no layout).</summary>
+    /// <summary>UI transform: the rectangle's size (state only, no layout).</summary>
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         internal override void CopyPose(Transform from)
         {
             base.CopyPose(from);
-            if (from is RectTransform r)
-            {
-                sizeDelta = r.sizeDelta;
-                anchorMin = r.anchorMin;
-                anchorMax = r.anchorMax;
-                pivot = r.pivot;
-            }
+            if (from is RectTransform r) sizeDelta = r.sizeDelta;
         }
     }
 }

@@ -3,34 +3,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Records its parameters and the triggers set on it, so they can be read back.</summary>
+    /// <summary>Records its bool parameters and the triggers set on it (oldest first).</summary>
     public class Animator : Behaviour
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private bool m_ApplyRootMotion;
-        [SerializeField] private float m_Speed = 1f;
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        private readonly HashSet<string> pendingTriggers = new HashSet<string>();
+        private readonly List<string> triggers = new List<string>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
         public bool applyRootMotion { get => m_ApplyRootMotion; set => m_ApplyRootMotion = value; }
-        public float speed { get => m_Speed; set => m_Speed = value; }
-
-        /// <summary>Stand-in: every trigger set, oldest first.</summary>
-        public List<string> triggerHistory { get; } = new List<string>();
 
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetTrigger(string name) { pendingTriggers.Add(name); triggerHistory.Add(name); }
-        public void ResetTrigger(string name) => pendingTriggers.Remove(name);
-        /// <summary>Stand-in: whether a trigger is set and not reset.</summary>
-        public bool IsTriggerSet(string name) => pendingTriggers.Contains(name);
+        public void SetTrigger(string name) => triggers.Add(name);
     }
 
     /// <summary>A named clip; only its length matters here.</summary>
@@ -57,14 +42,7 @@ namespace UnityEngine
         private RuntimeAnimatorController controller;
         private readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
 
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get => controller;
-            set { controller = value; overrides.Clear(); }
-        }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { this.controller = controller; }
 
         private AnimationClip[] Originals
         {
@@ -102,7 +80,7 @@ namespace UnityEngine
             foreach (var pair in overrides) this[pair.Key] = pair.Value;
         }
 
-        public AnimationClip this[AnimationClip originalClip]
+        private AnimationClip this[AnimationClip originalClip]
         {
             get => originalClip != null && overrides.TryGetValue(originalClip, out var c) ? c : null;
             set
@@ -110,12 +88,6 @@ namespace UnityEngine
                 if (originalClip == null) return;
                 if (value == null) overrides.Remove(originalClip); else overrides[originalClip] = value;
             }
-        }
-
-        public AnimationClip this[string name]
-        {
-            get { foreach (AnimationClip c in Originals) if (c.name == name) return this[c]; return null; }
-            set { foreach (AnimationClip c in Originals) if (c.name == name) this[c] = value; }
         }
     }
 }

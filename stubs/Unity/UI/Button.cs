@@ -11,11 +11,11 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public virtual bool IsInteractable() => m_Interactable;
+        public bool IsInteractable() => m_Interactable;
     }
 
-    /// <summary>Raises <see cref="onClick"/> when clicked while active and interactable.</summary>
-    public class Button : Selectable, IPointerClickHandler
+    /// <summary>Its <see cref="onClick"/> is raised by the engine's click command while active and interactable.</summary>
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -23,12 +23,5 @@ namespace UnityEngine.UI
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
-        }
     }
 }

@@ -5,11 +5,9 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Orthographic;
         [SerializeField] private float m_OrthographicSize = 5f;
-        [SerializeField] private float m_FieldOfView = 60f;
 
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
         /// <summary>The first enabled camera on an active object (one tagged "MainCamera" first); null if none.</summary>
         public static Camera main
@@ -20,7 +18,7 @@ namespace UnityEngine
                 foreach (Camera c in Object.FindObjectsOfType<Camera>())
                 {
                     if (!c.isActiveAndEnabled) continue;
-                    if (c.gameObject.CompareTag("MainCamera")) return c;
+                    if (c.gameObject.tag == "MainCamera") return c;
                     if (first == null) first = c;
                 }
                 return first;

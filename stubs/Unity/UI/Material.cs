@@ -3,11 +3,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Named material with a main colour and named colour/float properties.</summary>
+    /// <summary>Named material with a main colour and named colour properties.</summary>
     public class Material : Object
     {
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         /// <summary>Stand-in: a material made in code by name (no shader).</summary>
         public Material(string name) { this.name = name; color = Color.white; }
@@ -17,7 +16,6 @@ namespace UnityEngine
         {
             name = source.name;
             foreach (var p in source.colors) colors[p.Key] = p.Value;
-            foreach (var p in source.floats) floats[p.Key] = p.Value;
         }
 
         /// <summary>Main colour (the "_Color" property).</summary>
@@ -25,31 +23,10 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) => colors[propertyName] = value;
         public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out var c) ? c : Color.black;
-        public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out var f) ? f : 0f;
-        public bool HasProperty(string propertyName) => colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName);
     }
 
-    /// <summary>Per-renderer property overrides.</summary>
-    public class MaterialPropertyBlock
-    {
-        internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-
-        public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.black;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void Clear() { colors.Clear(); floats.Clear(); }
-        public bool isEmpty => colors.Count == 0 && floats.Count == 0;
-
-        internal void CopyFrom(MaterialPropertyBlock other)
-        {
-            Clear();
-            foreach (var p in other.colors) colors[p.Key] = p.Value;
-            foreach (var p in other.floats) floats[p.Key] = p.Value;
-        }
-    }
+    /// <summary>Per-renderer property overrides (the game only declares one).</summary>
+    public class MaterialPropertyBlock { }
 
     /// <summary>
     /// Holds materials. Reading <see cref="material"/> gives this renderer its own copy of the shared
@@ -61,7 +38,6 @@ namespace UnityEngine
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private bool m_Enabled = true;
         private bool ownsMaterials;
-        private MaterialPropertyBlock block;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
@@ -69,12 +45,6 @@ namespace UnityEngine
         {
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
             set { m_Materials = new[] { value }; ownsMaterials = false; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])m_Materials.Clone();
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); ownsMaterials = false; }
         }
 
         public Material material
@@ -88,12 +58,6 @@ namespace UnityEngine
             set { m_Materials = new[] { value }; ownsMaterials = true; }
         }
 
-        public Material[] materials
-        {
-            get { MakeOwn(); return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); ownsMaterials = true; }
-        }
-
         private void MakeOwn()
         {
             if (ownsMaterials) return;
@@ -101,10 +65,6 @@ namespace UnityEngine
                 if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
             ownsMaterials = true;
         }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties) => (block ??= new MaterialPropertyBlock()).CopyFrom(properties);
-        public void GetPropertyBlock(MaterialPropertyBlock dest) { if (block == null) dest.Clear(); else dest.CopyFrom(block); }
-        public bool HasPropertyBlock() => block != null && !block.isEmpty;
     }
 
     public class MeshRenderer : Renderer { }

@@ -7,15 +7,8 @@ namespace UnityEngine
         private bool playing;
         private float playStart;
 
-        /// <summary>Seconds a Play lasts before the system stops by itself (stand-in setting, default 1).</summary>
-        public float duration { get => m_Duration; set => m_Duration = value; }
-
-        public bool isPlaying => playing && Time.time - playStart < m_Duration;
-        public bool isStopped => !isPlaying;
+        public bool isStopped => !playing || Time.time - playStart >= m_Duration;
 
         public void Play() { playing = true; playStart = Time.time; }
-        public void Play(bool withChildren) => Play();
-        public void Stop() => playing = false;
-        public void Stop(bool withChildren) => Stop();
     }
 }

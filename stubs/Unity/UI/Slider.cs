@@ -26,7 +26,7 @@ namespace UnityEngine.UI
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
-        protected virtual void Set(float input, bool sendCallback)
+        private void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers) v = Mathf.Round(v);

@@ -11,7 +11,7 @@ namespace UnityEngine.Events
     /// <summary>
     /// Listener list shared by the UnityEvent classes. Listeners added in code (and those the host
     /// wires in place of the Inspector) run in the order added; Invoke works on a snapshot, so a
-    /// listener may add or remove listeners while it runs. Instantiate copies the listeners, as Unity
+    /// listener may add listeners while it runs. Instantiate copies the listeners, as Unity
     /// copies the Inspector's persistent calls, re-pointed at the clone (Cloner in stubs/Unity/Core).
     /// </summary>
     [Serializable]
@@ -23,20 +23,13 @@ namespace UnityEngine.Events
         internal List<Delegate> Listeners => Calls;
 
         protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
-        protected void Remove(Delegate d) => Calls.Remove(d);
         protected Delegate[] Snapshot() => Calls.ToArray();
-
-        public void RemoveAllListeners() => Calls.Clear();
-
-        /// <summary>Stand-in: how many listeners are attached.</summary>
-        public int listenerCount => Calls.Count;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
     }
 
@@ -44,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 
@@ -52,7 +44,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
     }
 }
