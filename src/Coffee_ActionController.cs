@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -11,17 +10,11 @@ public class Coffee_ActionController : MonoBehaviour
 
     private void Start()
     {
-        StartCoroutine(RemoveAfterDuration());
+        Destroy(gameObject, actionDuration);
     }
 
     public float GetActionDuration()
     {
         return actionDuration;
-    }
-
-    private IEnumerator RemoveAfterDuration()
-    {
-        yield return new WaitForSeconds(actionDuration);
-        Destroy(gameObject);
     }
 }
