@@ -463,7 +463,7 @@ public static partial class SceneBuilders
 
     static object Parse(string s, Type type, PlayerRef me)
     {
-        if (type == typeof(PlayerRef)) return s.Equals("me", StringComparison.OrdinalIgnoreCase) ? me : (PlayerRef)int.Parse(s, CultureInfo.InvariantCulture);
+        if (type == typeof(PlayerRef)) return s.Equals("me", StringComparison.OrdinalIgnoreCase) ? me : (PlayerRef)(int.Parse(s, CultureInfo.InvariantCulture) - 1);   // N as shown: [Player:N]
         if (type == typeof(GridPositionFusion)) return Cell(s);
         if (type == typeof(GridPositionFusion[])) return s == "-" ? new GridPositionFusion[0] : s.Split(';').Select(Cell).ToArray();
         if (type == typeof(NetworkObject))

@@ -8,8 +8,8 @@ public class BuffJobTests
     {
         Game.StartMatch();
         Game.Board((2, 2, 1, 7), (2, 3, 2, 7));
-        Game.Main.RPC_ApplyBuffToUnit(1, null, new GridPositionFusion(new GridPosition(2, 3)), 2001);   // snare Bob's dancer
-        Game.Main.RPC_ApplyBuffToUnit(1, null, new GridPositionFusion(new GridPosition(2, 3)), 2);      // and -2 attack damage
+        Game.Main.RPC_ApplyBuffToUnit(Game.P1, null, new GridPositionFusion(new GridPosition(2, 3)), 2001);   // snare Bob's dancer
+        Game.Main.RPC_ApplyBuffToUnit(Game.P1, null, new GridPositionFusion(new GridPosition(2, 3)), 2);      // and -2 attack damage
         WelbevexCharacterController bobs = Game.Unit(2, 3);
         Assert.True(bobs.Snared);
         Assert.Equal(-1, bobs.AttackDamage);
@@ -25,9 +25,9 @@ public class BuffJobTests
         Assert.Equal(1, bobs.AttackDamage);
 
         GridPositionFusion mine = new GridPositionFusion(new GridPosition(2, 2));
-        Game.Main.RPC_ApplyBuffToUnit(1, null, mine, 2001);
-        Game.Main.RPC_ApplyBuffToUnit(1, null, mine, 2005);
-        Game.Main.RPC_RemoveAllBuffsFromUnit(1, null, mine);   // a unit's remove-all takes its Secrets (CPR) only
+        Game.Main.RPC_ApplyBuffToUnit(Game.P1, null, mine, 2001);
+        Game.Main.RPC_ApplyBuffToUnit(Game.P1, null, mine, 2005);
+        Game.Main.RPC_RemoveAllBuffsFromUnit(Game.P1, null, mine);   // a unit's remove-all takes its Secrets (CPR) only
         Assert.Empty(Game.Unit(2, 2).FindBuffPrimitive(2005));
         Assert.True(Game.Unit(2, 2).Snared);
     }

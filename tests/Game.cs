@@ -49,14 +49,16 @@ public static class Game
 
     public static MainGameplayController Main => MainGameplayController.Instance;
     public static FusionGameplayPlayerController Me => FusionGameplayPlayerController.Instance;
+    /// <summary>Player 1 (Alice, this machine), shown as [Player:1].</summary>
+    public static PlayerRef P1 => Me.Object.InputAuthority;
     public static FusionGameplayPlayerController Bob =>
-        UnityEngine.Object.FindObjectsOfType<FusionGameplayPlayerController>().First(c => c.Object.InputAuthority == (PlayerRef)2);
+        UnityEngine.Object.FindObjectsOfType<FusionGameplayPlayerController>().First(c => c.Object.InputAuthority.RawEncoded == 2);
     public static WelbevexCharacterController Unit(int x, int y) =>
         PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(x, y)).WelbevexCharacterController;
     public static WelbevexCharacterController[] Units() =>
         PathfindingController.Instance.FindAllCharactersPrimitive().Select(p => Unit(p.x, p.y)).ToArray();
 
-    /// <summary>Empties the board with the game's despawn, then spawns each (x, y, owner player, character id).</summary>
+    /// <summary>Empties the board with the game's despawn, then spawns each (x, y, owner player as shown: [Player:N], character id).</summary>
     public static void Board(params (int x, int y, int owner, int id)[] units)
     {
         foreach (WelbevexCharacterController u in Units())
@@ -64,7 +66,7 @@ public static class Game
             Main.DespawnCharacterFromGrid(u.GetGridPosition());
             Main.DespawnCharacterFinal(u.Object);
         }
-        foreach (var (x, y, owner, id) in units) Main.SpawnCharacter(new GridPosition(x, y), owner, id);
+        foreach (var (x, y, owner, id) in units) Main.SpawnCharacter(new GridPosition(x, y), (PlayerRef)(owner - 1), id);
         Do("wait 3");
     }
 

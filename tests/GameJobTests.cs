@@ -13,7 +13,7 @@ public class GameJobTests
         Assert.Empty(Game.Units());   // Bob is not ready: the game waits
         GridPosition[] reserved = GridGameplayController.Instance.GetReservedPlayerPositions;
         Assert.Equal(reserved.Take(2), PathfindingController.Instance.FindAllPlayersPrimitive());
-        Assert.Equal(new[] { 1, 2 }, reserved.Take(2).Select(p => (int)PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(p).FusionGameplayPlayerController.PlayerRef));
+        Assert.Equal(new[] { 1, 2 }, reserved.Take(2).Select(p => PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(p).FusionGameplayPlayerController.PlayerRef.RawEncoded));
 
         Game.Do("remote Bob ready");   // player 1's bench turn ends at once with a random bench unit
         Game.Do("remote Bob endturn", "wait 3");
@@ -32,10 +32,10 @@ public class GameJobTests
         Game.StartMatch();
         Assert.Equal((3, 3, 4), (Game.Me.CurrentStamina, Game.Me.MaxStamina, Game.Me.PlayerHand.Count(id => id != 0)));
         Game.Click("EndTurnButton");
-        Assert.Equal(2, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);
         Assert.Equal((3, 4), (Game.Bob.CurrentStamina, Game.Bob.PlayerHand.Count(id => id != 0)));
         Game.Do("remote Bob endturn");
-        Assert.Equal((1, 2), ((int)Game.Main.CurrentPlayerTurn, Game.Main.CurrentTurnCycle));
+        Assert.Equal((1, 2), (Game.Main.CurrentPlayerTurn.RawEncoded, Game.Main.CurrentTurnCycle));
         Assert.Equal((4, 4, 5), (Game.Me.CurrentStamina, Game.Me.MaxStamina, Game.Me.PlayerHand.Count(id => id != 0)));
     }
 
@@ -76,9 +76,11 @@ public class GameJobTests
     public void Job13_HostConsole_SpawnsAUnit_UTogglesTheLog_LeaveShutsTheRunnerDown()
     {
         Game.StartMatch();
-        Game.Board();   // no random bench unit on the cell
+        Game.Board((0, 0, 1, 7));   // no random bench unit on the cell
         Game.Do("key y", "type ConsoleInput SPAWN 2 3 16", "key return", "wait 3");
         Assert.Equal("Mukbang", Game.Unit(2, 3).Name.Value);
+        Game.Click("EndTurnButton");   // the console's unit belongs to no player: the turn still passes
+        Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);
         Assert.DoesNotContain("LogText", Game.Screen());
         Game.Do("key u");
         Assert.Contains("[Command] Spawning Unit (ID= 16 ) on pos 2, 3", Engine.Find("LogText").GetComponent<TMPro.TMP_Text>().text);
@@ -95,7 +97,7 @@ public class GameJobTests
         Assert.Contains("scene testingMain", Game.Screen());
         Assert.True(NetworkRunner.Instances.Single().IsServer);
         Game.Do("key y", "type ConsoleInput SPAWN 4 1 7", "key return", "wait 3");
-        Assert.Equal((7, 100), (Game.Unit(4, 1).CharacterId, Game.Unit(4, 1).Faction));
+        Assert.Equal((7, 101), (Game.Unit(4, 1).CharacterId, Game.Unit(4, 1).Faction));
         Assert.Contains("UnitName: \"Basic Dancer\"", Game.Screen());
     }
 }

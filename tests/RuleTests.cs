@@ -11,11 +11,11 @@ public class TurnRuleTests
     {
         Game.StartMatch();
         Game.Do("wait 55");
-        Assert.Equal(1, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal(1, Game.Main.CurrentPlayerTurn.RawEncoded);
         Game.Do("wait 6");
-        Assert.Equal(2, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);
         Game.Do("wait 61");   // Bob idles too: his turn runs out the same way
-        Assert.Equal(1, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal(1, Game.Main.CurrentPlayerTurn.RawEncoded);
     }
 
     [Fact]
@@ -53,10 +53,10 @@ public class TurnRuleTests
         Game.StartMatch();
         Game.Board((5, 5, 2, 7));
         Game.Click("EndTurnButton");
-        Assert.Equal(2, (int)Game.Main.CurrentPlayerTurn);
+        Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);
         Assert.DoesNotContain(NetworkRunner.Instances, r => r.IsRunning && !r.IsServer);   // player 1 is disconnected
         Game.Do("remote Bob endturn");
-        Assert.Equal(2, (int)Game.Main.CurrentPlayerTurn);   // Bob is the only one left
+        Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);   // Bob is the only one left
     }
 
     [Fact]
@@ -65,10 +65,10 @@ public class TurnRuleTests
         Game.StartMatch();
         Game.Click("EndTurnButton");
         Game.Do("remote Bob leave", "wait 0.2");
-        Assert.Equal((1, 2), ((int)Game.Main.CurrentPlayerTurn, Game.Main.CurrentTurnCycle));
+        Assert.Equal((1, 2), (Game.Main.CurrentPlayerTurn.RawEncoded, Game.Main.CurrentTurnCycle));
         Assert.DoesNotContain("[Player:2]Bob", Game.Screen());
         Game.Click("EndTurnButton");
-        Assert.Equal((1, 3), ((int)Game.Main.CurrentPlayerTurn, Game.Main.CurrentTurnCycle));
+        Assert.Equal((1, 3), (Game.Main.CurrentPlayerTurn.RawEncoded, Game.Main.CurrentTurnCycle));
     }
 
     [Fact]
@@ -76,7 +76,7 @@ public class TurnRuleTests
     {
         Game.StartMatch();
         Game.Do("remote Bob endturn");
-        Assert.Equal((1, 1), ((int)Game.Main.CurrentPlayerTurn, Game.Main.CurrentTurnCycle));
+        Assert.Equal((1, 1), (Game.Main.CurrentPlayerTurn.RawEncoded, Game.Main.CurrentTurnCycle));
     }
 }
 
@@ -88,9 +88,9 @@ public class CardRuleTests
         Game.StartMatch();
         Game.Board((3, 3, 1, 7), (3, 4, 2, 7));
         Game.Hand(1, 10000);   // Spotlight: 2 damage to an enemy, cost 1
-        Game.Main.RPC_PlayCard(1, new[] { new GridPositionFusion(new GridPosition(3, 3)) }, 0);   // own unit
+        Game.Main.RPC_PlayCard(Game.P1, new[] { new GridPositionFusion(new GridPosition(3, 3)) }, 0);   // own unit
         Game.Me.SetCurrentStamina(0);
-        Game.Main.RPC_PlayCard(1, new[] { new GridPositionFusion(new GridPosition(3, 4)) }, 0);   // no stamina
+        Game.Main.RPC_PlayCard(Game.P1, new[] { new GridPositionFusion(new GridPosition(3, 4)) }, 0);   // no stamina
         Game.Bob.PlayerHand.Set(0, 10000);
         Game.Bob.SetCurrentStamina(3);
         Game.Do("wait 0.1", "remote Bob rpc RPC_PlayCard me 3,3 0");   // Bob (his hand synced), out of turn
@@ -136,7 +136,7 @@ public class ActionRuleTests
         Assert.DoesNotContain("Cell_2_0:", screen);              // 2 away in a line, 6 steps around
         Assert.DoesNotContain("Cell_1_0:", screen);
         WelbevexCharacterController dancer = Game.Unit(0, 0);
-        Game.Main.RPC_WelbevexAction(dancer.Object, new[] { new GridPositionFusion(new GridPosition(2, 0)) }, 1, new WelbevexActionNetworkStruct(ActionKeys.MOVEMENT));
+        Game.Main.RPC_WelbevexAction(dancer.Object, new[] { new GridPositionFusion(new GridPosition(2, 0)) }, Game.P1, new WelbevexActionNetworkStruct(ActionKeys.MOVEMENT));
         Assert.Equal(dancer, Game.Unit(0, 0));
         Game.Do("mouse right", "mouse right");
         Game.Click("Cell_0_0", "Cell_1_2");
@@ -153,7 +153,7 @@ public class ActionRuleTests
         Game.Do("wait 3");
         Assert.Equal(2, Game.Unit(0, 3).CurrentHealth);
         WelbevexCharacterController dancer = Game.Unit(5, 5);
-        Game.Main.RPC_WelbevexAction(dancer.Object, new[] { new GridPositionFusion(new GridPosition(6, 6)) }, 1, new WelbevexActionNetworkStruct(ActionKeys.ATTACK));
+        Game.Main.RPC_WelbevexAction(dancer.Object, new[] { new GridPositionFusion(new GridPosition(6, 6)) }, Game.P1, new WelbevexActionNetworkStruct(ActionKeys.ATTACK));
         Assert.Equal((3, 2), (Game.Unit(6, 6).CurrentHealth, Game.Me.CurrentStamina));
     }
 
@@ -241,15 +241,15 @@ public class BuffRuleTests
         Game.StartMatch();
         Game.Board((2, 2, 1, 7));
         Game.Hand(3, 10007);
-        Game.Main.RPC_ApplyBuffToUnit(1, null, new GridPositionFusion(new GridPosition(2, 2)), 2002);
-        Game.Main.RPC_ApplyBuffToPlayer(1, null, 1, 3004);
-        Game.Main.RPC_WelbevexAction(Game.Unit(2, 2).Object, new[] { new GridPositionFusion(new GridPosition(2, 3)) }, 1, new WelbevexActionNetworkStruct(ActionKeys.MOVEMENT));
-        Game.Main.RPC_PlayCard(1, new GridPositionFusion[0], 0);
+        Game.Main.RPC_ApplyBuffToUnit(Game.P1, null, new GridPositionFusion(new GridPosition(2, 2)), 2002);
+        Game.Main.RPC_ApplyBuffToPlayer(Game.P1, null, Game.P1, 3004);
+        Game.Main.RPC_WelbevexAction(Game.Unit(2, 2).Object, new[] { new GridPositionFusion(new GridPosition(2, 3)) }, Game.P1, new WelbevexActionNetworkStruct(ActionKeys.MOVEMENT));
+        Game.Main.RPC_PlayCard(Game.P1, new GridPositionFusion[0], 0);
         Game.Do("wait 2");
         Assert.NotNull(Game.Unit(2, 2));
         Assert.Equal((3, 10007), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0]));
-        Game.Main.RPC_RemoveAllBuffsFromPlayer(1, null, 1);   // lifts the player's block
-        Game.Main.RPC_PlayCard(1, new GridPositionFusion[0], 0);
+        Game.Main.RPC_RemoveAllBuffsFromPlayer(Game.P1, null, Game.P1);   // lifts the player's block
+        Game.Main.RPC_PlayCard(Game.P1, new GridPositionFusion[0], 0);
         Assert.Equal(4, Game.Me.CurrentStamina);
     }
 
@@ -258,7 +258,7 @@ public class BuffRuleTests
     {
         Game.StartMatch();
         Game.Hand(3, 10007, 10007);   // Curry Rice: +1 stamina, cost 0
-        Game.Main.RPC_ApplyBuffToPlayer(1, null, 1, 3005);
+        Game.Main.RPC_ApplyBuffToPlayer(Game.P1, null, Game.P1, 3005);
         Game.Click("HandSlot_0/ActionCard(Clone)");
         Game.Do("wait 2");
         Assert.Equal((3, 0), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0]));
@@ -272,7 +272,7 @@ public class BuffRuleTests
     public void ReplenishStaminaModifier_GivesOneMoreStaminaAtEachTurnStart()
     {
         Game.StartMatch();
-        Game.Main.RPC_ApplyBuffToPlayer(1, null, 1, 3006);
+        Game.Main.RPC_ApplyBuffToPlayer(Game.P1, null, Game.P1, 3006);
         for (int turn = 0; turn < 2; turn++)
         {
             Game.Click("EndTurnButton");

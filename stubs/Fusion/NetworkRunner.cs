@@ -288,7 +288,7 @@ namespace Fusion
         // Server: a player joins (local is the runner of this process playing as it, null for a remote player).
         private PlayerRef Join(NetworkRunner local)
         {
-            PlayerRef player = ++_lastPlayer;
+            PlayerRef player = _lastPlayer++;
             if (local != null)
             {
                 local._player = player;

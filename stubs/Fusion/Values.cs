@@ -16,8 +16,9 @@ namespace Fusion
         public bool IsValid => RawEncoded > 0;
         public static PlayerRef None => default;
 
-        public static implicit operator PlayerRef(int value) => new PlayerRef { RawEncoded = value };
-        public static implicit operator int(PlayerRef player) => player.RawEncoded;
+        // The encoded value is the player index plus one, so that None (0) is no index: (PlayerRef)100 is encoded 101.
+        public static implicit operator PlayerRef(int value) => new PlayerRef { RawEncoded = value + 1 };
+        public static implicit operator int(PlayerRef player) => player.RawEncoded - 1;
         public static bool operator ==(PlayerRef a, PlayerRef b) => a.RawEncoded == b.RawEncoded;
         public static bool operator !=(PlayerRef a, PlayerRef b) => a.RawEncoded != b.RawEncoded;
         public override bool Equals(object obj) => obj is PlayerRef other && RawEncoded == other.RawEncoded;

@@ -336,6 +336,7 @@ namespace UnityEngine
                         case Renderer r when r.enabled && r.sharedMaterial != null: parts.Add($"material {r.sharedMaterial.name}"); break;
                         case Slider s when s.isActiveAndEnabled: parts.Add($"value {s.value.ToString(CultureInfo.InvariantCulture)}"); break;
                         case Button b when b.isActiveAndEnabled && !b.IsInteractable(): parts.Add("not interactable"); break;
+                        case Camera cam when cam.isActiveAndEnabled: parts.Add($"position {go.transform.position}"); break;
                     }
                 }
                 if (parts.Count > 0) output.AppendLine($"{go.name}: {string.Join(" | ", parts)}");
