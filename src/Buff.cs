@@ -181,6 +181,16 @@ public abstract class Buff
     /// </summary>
     protected virtual void OnTurnEndResolve(PlayerRef player)
     {
+        if (IsClassBuff)
+        {
+            int bonus = ClassBonus();
+            if (bonus != ClassModifier)
+            {
+                ClassModifier = bonus;
+                RefreshOwner();
+            }
+            return;
+        }
         if (turnsInProgress.Remove(player))
         {
             return;
@@ -210,6 +220,11 @@ public abstract class Buff
     };
 
     protected bool IsClassBuff => ClassAlliesNeeded > 0;
+
+    /// <summary>
+    /// A class buff's current bonus: 0 until its owner's first turn end finds enough allies.
+    /// </summary>
+    protected int ClassModifier { get; private set; }
 
     protected int ClassBonus()
     {
