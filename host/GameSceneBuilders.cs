@@ -59,7 +59,7 @@ public static partial class SceneBuilders
         SceneNetworkObject<PathfindingController>("PathfindingController");
         Grid(v);
         SceneNetworkObject<TestingMainController>("TestingMainController").Set("characterPrefab", CharacterPrefab());
-        Console(canvas);
+        Console(canvas, logOverlay: false);   // its leave button needs the game scene's player controller
     }
 
     static void BuildGame()
@@ -147,8 +147,8 @@ public static partial class SceneBuilders
             .Set("gridCellPrefab", CellPrefab<GridCell>("Cell", null, v.mouseOverCell, v.clickedCell, v.gridCellClicked))
             .Set("playerCellPrefab", CellPrefab<GridCellPlayer>("PlayerCell", null, v.mouseOverCell, v.clickedCell, v.gridCellClicked));
 
-    /// <summary>Host console (Y, type, Return) and log overlay (U) with its leave button.</summary>
-    static void Console(Transform canvas)
+    /// <summary>Host console (Y, type, Return) and, with logOverlay, the log overlay (U) with its leave button.</summary>
+    static void Console(Transform canvas, bool logOverlay = true)
     {
         GameObject console = Wire.Obj("Console", canvas);
         Image background = Wire.Add<Image>("ConsoleBackground", console.transform);
@@ -157,6 +157,7 @@ public static partial class SceneBuilders
             .Set("UIElement", console)
             .Set("inputField", input)
             .Set("consoleCommandBackground", background);
+        if (!logOverlay) return;
 
         Image panel = Wire.Add<Image>("LogPanel", console.transform);
         TextMeshProUGUI log = Wire.Text("LogText", console.transform);

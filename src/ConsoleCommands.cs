@@ -79,9 +79,9 @@ public class ConsoleCommands : SimulationBehaviour
 
             string command = inputField.text;
 
-            ParseCommand(command);
-
             enterInput = false;
+
+            ParseCommand(command);
 
         }
 

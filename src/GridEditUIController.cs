@@ -45,7 +45,7 @@ public class GridEditUIController : MonoBehaviour
         SetMapNameField(e.grid.mapName);
         // Sliders are set without notify so the labels do not trigger OnChange and a regenerate
         // loop.
-        if (e.updateMethod == UpdateMethod.NEW || e.updateMethod == UpdateMethod.DELETE) {
+        if (e.updateMethod == UpdateMethod.NEW || e.updateMethod == UpdateMethod.DELETE || e.updateMethod == UpdateMethod.EDIT) {
             SetWidthLabel(e.grid.width.ToString());
             SetHeightLabel(e.grid.height.ToString());
             SetSliderWidthWithoutNotify(e.grid.width);

@@ -14,7 +14,7 @@ public class LobbyMenuController : MonoBehaviour
     public async void OnJoinButtonClicked() {
         // Only six-character codes are tried; other lengths do nothing.
         if (lobbyCodeField.text.Length != 6) return;
-        string playerName = PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameStored, "Guest123(report this)");
+        string playerName = PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameSession, "Guest123(report this)");
 
         // Everyone joins as a spectator and is promoted to player only if a seat remains.
         await LobbyRepository.Instance.JoinLobby(lobbyCodeField.text, PlayerUtils.CreateJoiningPlayer(playerName, "Spectator"));

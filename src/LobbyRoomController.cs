@@ -74,10 +74,9 @@ public class LobbyRoomController : MonoBehaviour
         serverReadyGreenlight.gameObject.SetActive(LobbyRepository.Instance.GetLocalPlayerId() == LobbyRepository.Instance.GetHostId());
 
         settingsButton.onClick.AddListener(OnSettingButtonClicked);
-        // Listeners run in order they were added, so the Fusion session is requested before
-        // OnGameStarted unhooks events and stops lobby updates.
+        // The session unhooks events and stops lobby updates only once it starts, so a refused
+        // request leaves the room polling.
         startGameButton.onClick.AddListener(fusionClientController.HostSession);
-        startGameButton.onClick.AddListener(OnGameStarted);
         readyCheckbutton.onClick.AddListener(OnClick_ToggleReadyStatus);
 
 

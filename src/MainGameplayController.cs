@@ -490,7 +490,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             if (remainingPlayers.Length == 1)
             {
                 Debug.Log($"GAME OVER, ONLY 1 PLAYER LEFT IN GAME");
-                Debug.Log($"WINNER IS: {CurrentPlayerTurn}");
+                Debug.Log($"WINNER IS: {remainingPlayers[0]}");
             }
         }
         else

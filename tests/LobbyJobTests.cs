@@ -55,6 +55,17 @@ public class LobbyJobTests
     }
 
     [Fact]
+    public void BlankNameJoinsUnderItsGuestSessionName()
+    {
+        Game.Start("menu");
+        Game.Do("click EnterLobbyButton");
+
+        JoinAsCarol(Member("lobby host Hana"));
+
+        Assert.Equal(new[] { "M: Hana", PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameSession) }, Names("PlayerCards"));
+    }
+
+    [Fact]
     public void FullLobbyKeepsJoinerSpectator()
     {
         string code = CarolInMenuAndHanaHosts();
@@ -264,7 +275,7 @@ public class LobbyJobTests
     }
 
     [Fact]
-    public void StartGameWaitsForLobbyReady()
+    public void StartGameWaitsForLobbyReady_ARefusedPressKeepsTheRoomPolling()
     {
         HostLobby("Alice", server: true);
         Member("lobby join Bob");
@@ -272,6 +283,9 @@ public class LobbyJobTests
 
         Assert.Equal("scene lobbyRoom", Scene());
         Assert.Equal("", Data(LobbyDataObjectKey.SESSION_CODE));
+        Member("lobby Bob ready");
+        Game.Do("wait 1.1", "click StartGameButton");
+        Assert.Equal("scene gameStaging", Scene());
     }
 
     [Fact]

@@ -25,6 +25,7 @@ public class MapJobTests
 
         string screen = Game.Screen();
         Assert.Contains("MapNameField: input \"Arena\"", screen);
+        Assert.Contains("WidthSlider: value 6", screen);
         Assert.Contains("Wall_2_3: material Wall", screen);
         Assert.True(Shown("Cell_5_3"));
     }

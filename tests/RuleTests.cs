@@ -52,7 +52,10 @@ public class TurnRuleTests
     {
         Game.StartMatch();
         Game.Board((5, 5, 2, 7));
+        var log = new System.IO.StringWriter();
+        Engine.LogOutput = log;
         Game.Click("EndTurnButton");
+        Assert.Contains("WINNER IS: [Player:2]", log.ToString());
         Assert.Equal(2, Game.Main.CurrentPlayerTurn.RawEncoded);
         Assert.DoesNotContain(NetworkRunner.Instances, r => r.IsRunning && !r.IsServer);   // player 1 is disconnected
         Game.Do("remote Bob endturn");
@@ -339,6 +342,20 @@ public class HudRuleTests
         Game.Hand(3);
         Game.Do("mouse right", "wait 0.1");   // a right click redraws the highlights and counts
         Assert.Contains("EndTurnButton: color RGBA(0.000, 1.000, 0.000, 1.000)", Game.Screen());
+    }
+}
+
+public class ConsoleRuleTests
+{
+    [Fact]
+    public void ARefusedCommandRunsOnce()
+    {
+        Game.Start("testingStaging");
+        Game.Do("wait 0.1", "key y", "type ConsoleInput SPAWN 4 1 7", "key return", "wait 1");
+        var log = new System.IO.StringWriter();
+        Engine.LogOutput = log;
+        Game.Do("key y", "type ConsoleInput SPAWN 4 1 8", "key return", "wait 1");
+        Assert.Single(log.ToString().Split('\n'), l => l.Contains("occupied gridPosition"));
     }
 }
 
