@@ -8,13 +8,45 @@ using UnityEngine;
 /// </summary>
 public class CardModel
 {
-    public record AttackData(int AttackId, int AttackPower, int AttackRange);
-    public record HealthData(int HealthId, int MaxHealth);
-    public record MovementData(int MovementId, int MovementRange);
-    public record SpecialData(int SpecialId);
-    public record AuraData(int AuraId);
-    public record EntryData(int EntryId);
-    public record EncoreData(int EncoreId);
+    public class AttackData
+    {
+        public int AttackId { get; private set; }
+        public int AttackPower { get; private set; }
+        public int AttackRange { get; private set; }
+        public AttackData(int attackId, int attackPower, int attackRange) { AttackId = attackId; AttackPower = attackPower; AttackRange = attackRange; }
+    }
+    public class HealthData
+    {
+        public int HealthId { get; private set; }
+        public int MaxHealth { get; private set; }
+        public HealthData(int healthId, int maxHealth) { HealthId = healthId; MaxHealth = maxHealth; }
+    }
+    public class MovementData
+    {
+        public int MovementId { get; private set; }
+        public int MovementRange { get; private set; }
+        public MovementData(int movementId, int movementRange) { MovementId = movementId; MovementRange = movementRange; }
+    }
+    public class SpecialData
+    {
+        public int SpecialId { get; private set; }
+        public SpecialData(int specialId) { SpecialId = specialId; }
+    }
+    public class AuraData
+    {
+        public int AuraId { get; private set; }
+        public AuraData(int auraId) { AuraId = auraId; }
+    }
+    public class EntryData
+    {
+        public int EntryId { get; private set; }
+        public EntryData(int entryId) { EntryId = entryId; }
+    }
+    public class EncoreData
+    {
+        public int EncoreId { get; private set; }
+        public EncoreData(int encoreId) { EncoreId = encoreId; }
+    }
 
     // Class names shared by units, so class buffs count the allies of one class.
     private const string DANCER = "Dancer";
