@@ -109,8 +109,5 @@ namespace UnityEngine
             }
             return default;
         }
-
-        /// <summary>Active scene object by name, or by a path "A/B" of names.</summary>
-        public static GameObject Find(string name) => Engine.Find(name);
     }
 }

@@ -30,15 +30,13 @@ namespace UnityEngine
         /// <summary>Screen pixels, origin bottom left; starts at the centre of a 1920x1080 screen.</summary>
         public static Vector3 mousePosition => mouse;
 
-        /// <summary>"Mouse X"/"Mouse Y": the mouse's move this frame in pixels; "Horizontal"/"Vertical": -1..1 from WASD/arrows.</summary>
+        /// <summary>"Mouse X"/"Mouse Y": the mouse's move this frame in pixels.</summary>
         public static float GetAxis(string axisName)
         {
             switch (axisName)
             {
                 case "Mouse X": return mouse.x - mouseAtFrameStart.x;
                 case "Mouse Y": return mouse.y - mouseAtFrameStart.y;
-                case "Horizontal": return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
-                case "Vertical": return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
                 default: return 0f;
             }
         }

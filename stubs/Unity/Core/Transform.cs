@@ -13,7 +13,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
-        public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles => localRotationValue.eulerAngles;
 
         public Vector3 position
         {
@@ -27,7 +27,7 @@ namespace UnityEngine
             set => localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 lossyScale
         {
@@ -103,21 +103,6 @@ namespace UnityEngine
             else PlayerLoop.RemoveRoot(gameObject);
             parentValue = null;
         }
-
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.children)
-                    if (c.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
 
         private List<Transform> Siblings => parentValue != null ? parentValue.children : PlayerLoop.RootTransforms;
 

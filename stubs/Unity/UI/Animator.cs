@@ -33,7 +33,7 @@ namespace UnityEngine
         [SerializeField] private AnimationClip[] m_Clips = new AnimationClip[0];
 
         /// <summary>The clips (settable in the stand-in, to build a controller in code).</summary>
-        public virtual AnimationClip[] animationClips { get => m_Clips; set => m_Clips = value ?? new AnimationClip[0]; }
+        public AnimationClip[] animationClips { get => m_Clips; set => m_Clips = value ?? new AnimationClip[0]; }
     }
 
     /// <summary>Plays another controller's states with some clips replaced.</summary>
@@ -54,19 +54,6 @@ namespace UnityEngine
         }
 
         public int overridesCount => Originals.Length;
-
-        /// <summary>The clips that play: each original, or its override.</summary>
-        public override AnimationClip[] animationClips
-        {
-            get
-            {
-                AnimationClip[] clips = Originals;
-                var result = new AnimationClip[clips.Length];
-                for (int i = 0; i < clips.Length; i++) result[i] = this[clips[i]] ?? clips[i];
-                return result;
-            }
-            set { }
-        }
 
         /// <summary>Fills the list with (original, override or null) for every original clip.</summary>
         public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)
