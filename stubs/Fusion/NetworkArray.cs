@@ -24,11 +24,7 @@ namespace Fusion
 
         public int Length => _items == null ? 0 : _items.Length;
 
-        public T this[int index]
-        {
-            get => Get(index);
-            set => Set(index, value);
-        }
+        public T this[int index] => Get(index);
 
         public T Get(int index) => Storage()[index];
         public void Set(int index, T value) => Storage()[index] = value;

@@ -34,14 +34,12 @@ namespace Fusion
         public ShutdownReason ShutdownReason { get; internal set; }
     }
 
-    /// <summary>A session property value: an int, string or bool.</summary>
+    /// <summary>A session property value: an int.</summary>
     public class SessionProperty
     {
         private object PropertyValue { get; set; }
 
         public static implicit operator SessionProperty(int value) => new SessionProperty { PropertyValue = value };
-        public static implicit operator SessionProperty(string value) => new SessionProperty { PropertyValue = value };
-        public static implicit operator SessionProperty(bool value) => new SessionProperty { PropertyValue = value };
         public override bool Equals(object obj) => obj is SessionProperty other && Equals(PropertyValue, other.PropertyValue);
         public override int GetHashCode() => PropertyValue?.GetHashCode() ?? 0;
         public override string ToString() => PropertyValue?.ToString() ?? "";

@@ -53,11 +53,7 @@ namespace Fusion
             _value = value == null || value.Length <= Capacity ? value : value.Substring(0, Capacity);
         }
 
-        public string Value
-        {
-            get => _value ?? "";
-            set => this = new NetworkString<TSize>(value);
-        }
+        public string Value => _value ?? "";
 
         public static implicit operator NetworkString<TSize>(string value) => new NetworkString<TSize>(value);
         public static implicit operator string(NetworkString<TSize> value) => value.Value;

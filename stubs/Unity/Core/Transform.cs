@@ -56,7 +56,7 @@ namespace UnityEngine
         }
         // ---- hierarchy ----
 
-        public Transform parent { get => parentValue; set => SetParent(value); }
+        public Transform parent => parentValue;
 
         public Transform root
         {
@@ -71,8 +71,6 @@ namespace UnityEngine
 
         /// <summary>Children in order; a copy, so the loop may destroy or move them.</summary>
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {

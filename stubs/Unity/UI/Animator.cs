@@ -23,8 +23,8 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Length = 1f;
 
-        /// <summary>Seconds (settable in the stand-in; default 1).</summary>
-        public float length { get => m_Length; set => m_Length = value; }
+        /// <summary>Seconds (default 1).</summary>
+        public float length => m_Length;
     }
 
     /// <summary>A controller: the clips its states play.</summary>

@@ -15,7 +15,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public SliderEvent onValueChanged => m_OnValueChanged;
 
         /// <summary>Changing a bound re-clamps the value (and notifies if it moved).</summary>
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
