@@ -6,29 +6,27 @@ using Fusion;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Stands for a player's networked object: records the input its player sent each tick.</summary>
-public class InputProbe : NetworkBehaviour
+/// <summary>A runner callback added after FusionClientInputs: records the input each tick carries.</summary>
+public class InputProbe : DispatchProxy
 {
-    private readonly List<NetworkInputData> seen = new List<NetworkInputData>();
-    public List<NetworkInputData> Seen => seen;
+    public readonly List<NetworkInputData> Seen = new List<NetworkInputData>();
 
-    public override void FixedUpdateNetwork()
+    protected override object Invoke(MethodInfo method, object[] args)
     {
-        if (GetInput(out NetworkInputData data)) seen.Add(data);
+        if (method.Name == nameof(INetworkRunnerCallbacks.OnInput) && ((NetworkInput)args[1]).TryGet(out NetworkInputData data)) Seen.Add(data);
+        return null;
     }
 }
 
 public class InputJobTests
 {
-    /// <summary>The testing scene's host session with a probe owned by the local player.</summary>
+    /// <summary>The testing scene's host session with a probe among its runner's callbacks.</summary>
     static InputProbe Probe()
     {
         Game.Start("testingStaging");
-        NetworkRunner runner = NetworkRunner.Instances.Single(r => r.IsServer);
-        GameObject prefab = Engine.CreatePrefab("InputProbe");
-        prefab.AddComponent<NetworkObject>();
-        prefab.AddComponent<InputProbe>();
-        return runner.Spawn(prefab, inputAuthority: runner.LocalPlayer).GetComponent<InputProbe>();
+        INetworkRunnerCallbacks probe = DispatchProxy.Create<INetworkRunnerCallbacks, InputProbe>();
+        NetworkRunner.Instances.Single(r => r.IsServer).AddCallbacks(probe);
+        return (InputProbe)probe;
     }
 
     /// <summary>Holds or releases keys through the engine's Input (the typed `key` command holds one key for one frame).</summary>

@@ -33,7 +33,7 @@ public class MenuJobTests
         string session = PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameSession);
         Assert.Matches("^Guest[0-9]+$", session);
         Assert.InRange(int.Parse(session.Substring(5)), 10, 996);
-        Assert.False(PlayerPrefs.HasKey(PlayerPrefsKeys.PlayerNameStored));
+        Assert.Equal("", PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameStored, ""));
     }
 
     [Fact]

@@ -31,13 +31,6 @@ namespace Fusion
         }
 
         public virtual void Spawned() { }
-
-        /// <summary>This tick's input of the object's input authority, as its runner's OnInput set it.</summary>
-        public bool GetInput<T>(out T input) where T : struct, INetworkInput
-        {
-            input = default;
-            return Object != null && Runner != null && Runner.TryGetInput(Object.InputAuthority, out input);
-        }
     }
 
     /// <summary>Identity and authority of a spawned object; its NetworkBehaviours are on it and its children.</summary>

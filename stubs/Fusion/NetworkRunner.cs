@@ -27,7 +27,6 @@ namespace Fusion
         private readonly List<NetworkRunner> _peers = new List<NetworkRunner>();
         private readonly List<PlayerRef> _players = new List<PlayerRef>();
         private readonly List<NetworkObject> _objects = new List<NetworkObject>();
-        private readonly Dictionary<PlayerRef, NetworkInput> _inputs = new Dictionary<PlayerRef, NetworkInput>();
         private SessionInfo _session;
         private PlayerRef _localPlayer;
         private int _lastPlayer;
@@ -236,24 +235,16 @@ namespace Fusion
             server.LoadScene(sceneIndex);
         }
 
-        internal bool TryGetInput<T>(PlayerRef player, out T input) where T : struct, INetworkInput
-        {
-            input = default;
-            return _server != null && _server._inputs.TryGetValue(player, out NetworkInput networkInput) && networkInput.TryGet(out input);
-        }
-
         // One simulation tick of the session: inputs, FixedUpdateNetwork, then OnChanged callbacks.
         private void FixedUpdate()
         {
             if (!IsServer) return;
             _tick++;
-            _inputs.Clear();
             foreach (var peer in _peers.ToArray())
             {
                 if (!peer.ProvideInput || !peer._player.IsValid) continue;
                 var input = new NetworkInput();
                 peer.Notify(callback => callback.OnInput(peer, input));
-                _inputs[peer._player] = input;
             }
             foreach (var behaviour in LiveBehaviours()) if (behaviour.isActiveAndEnabled) behaviour.FixedUpdateNetwork();
             foreach (var behaviour in LiveBehaviours()) behaviour.State?.CheckChanges(behaviour);
@@ -304,7 +295,6 @@ namespace Fusion
         private bool Leave(PlayerRef player)
         {
             if (!_players.Remove(player)) return false;
-            _inputs.Remove(player);
             if (player == _localPlayer) _localPlayer = PlayerRef.None;
             foreach (var peer in _peers.ToArray()) peer.Notify(callback => callback.OnPlayerLeft(peer, player));
             return true;
