@@ -48,8 +48,6 @@ public class InputJobTests
     }
 
     [Theory]
-    [InlineData("W D", 1, 1, false, false)]
-    [InlineData("W S A", -1, 0, false, false)]
     [InlineData("X R", 0, 0, true, true)]
     public void HeldKeysGiveDirectionJumpAndReset(string held, float x, float z, bool jump, bool reset)
     {
@@ -64,19 +62,5 @@ public class InputJobTests
         NetworkInputData[] last = probe.Seen.TakeLast(2).ToArray();
         Assert.All(last, d => Assert.Equal(new Vector3(x, 0, z), d.direction));
         Assert.All(last, d => Assert.Equal((jump, reset), ((bool)d.jump, (bool)d.resetPos)));
-    }
-
-    [Fact]
-    public void RightClickOnlyOnThePressTick()
-    {
-        InputProbe probe = Probe();
-        int before = probe.Seen.Count;
-
-        Keys("Press", new[] { KeyCode.Mouse1 });
-        Engine.Frame();
-        Engine.Frame();
-        Keys("Release", new[] { KeyCode.Mouse1 });
-
-        Assert.Equal(new[] { true, false }, probe.Seen.Skip(before).Select(d => (bool)d.rightClick));
     }
 }

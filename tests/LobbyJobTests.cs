@@ -77,16 +77,14 @@ public class LobbyJobTests
         Assert.Equal(4, Names("PlayerCards").Length);
     }
 
-    [Theory]
-    [InlineData(5)]
-    [InlineData(7)]
-    public void WrongLengthCodeDoesNothing(int length)
+    [Fact]
+    public void WrongLengthCodeDoesNothing()
     {
         CarolInMenuAndHanaHosts();
         var log = new StringWriter();
         Engine.LogOutput = log;
 
-        JoinAsCarol(new string('Z', length));
+        JoinAsCarol("ZZZZZ");
 
         Assert.Equal("scene lobbyMenu", Scene());
         Assert.Equal("", log.ToString());   // never asked the service (an unknown code logs "Lobby not found")

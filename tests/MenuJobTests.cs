@@ -21,6 +21,8 @@ public class MenuJobTests
         Assert.Equal("Alice", PlayerPrefs.GetString(PlayerPrefsKeys.PlayerNameSession));
         Game.Start("menu", dir);
         Assert.Contains("PlayerNameField: input \"Alice\"", Game.Screen());
+        Game.Do("click QuitButton");
+        Assert.True(Engine.QuitRequested);
     }
 
     [Fact]
@@ -59,15 +61,5 @@ public class MenuJobTests
         Assert.Equal("scene game", Scene());
         Assert.Equal(NetworkRunner.Instances.Single(r => r.IsServer).SessionInfo.Name, LobbyJobTests.Data(LobbyDataObjectKey.SESSION_CODE));
         Assert.Equal("Alice", FusionStagingServerController.Instance.GetPlayerListMap().Values.Single().PlayerName.Value);
-    }
-
-    [Fact]
-    public void QuitButtonQuits()
-    {
-        Game.Start("menu");
-
-        Game.Do("click QuitButton");
-
-        Assert.True(Engine.QuitRequested);
     }
 }
