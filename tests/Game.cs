@@ -1,24 +1,41 @@
 // Test helper: loads a scene through host/'s builders on a fresh engine and drives it with typed commands.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Fusion;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: DeleteDataFolders]
+
+/// <summary>Deletes the data folders a test started the game with when the test ends.</summary>
+public sealed class DeleteDataFolders : BeforeAfterTestAttribute
+{
+    public override void After(MethodInfo methodUnderTest)
+    {
+        foreach (string dir in Game.Folders) if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        Game.Folders.Clear();
+    }
+}
 
 public static class Game
 {
     private static bool registered;
+    internal static readonly HashSet<string> Folders = new HashSet<string>();
 
     /// <summary>A fresh engine (new data folder, so PlayerPrefs and maps start empty) with SCENE loaded.</summary>
     public static void Start(string scene, string dataPath = null)
     {
         if (!registered) { SceneBuilders.RegisterAll(); registered = true; }
         Engine.LogOutput = null;
-        Engine.Reset(dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName);
+        dataPath ??= Directory.CreateTempSubdirectory("game-test").FullName;
+        Folders.Add(dataPath);
+        Engine.Reset(dataPath);
         SceneManager.LoadScene(scene);
         Engine.Frame();
     }
