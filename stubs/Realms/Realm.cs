@@ -15,9 +15,9 @@ using MongoDB.Bson;
 namespace Realms
 {
     /// <summary>
-    /// One realm per file in a process: a second GetInstance of the same file returns the same realm
-    /// while the file is the one it last read or wrote. The file holds one JSON array per class
-    /// (named by the class, or its MapTo), and each property under its MapTo name.
+    /// One realm per file in a process: a second GetInstance of the same file returns the same realm.
+    /// The file holds one JSON array per class (named by the class, or its MapTo), and each property
+    /// under its MapTo name; a class is read from it when first asked for.
     /// Writes run at once; a write that throws is neither saved nor rolled back in memory.
     /// </summary>
     public class Realm
@@ -25,39 +25,24 @@ namespace Realms
         private static readonly Dictionary<string, Realm> open = new Dictionary<string, Realm>();
         private static readonly JsonSerializerOptions jsonOptions = CreateJsonOptions();
 
-        /// <summary>Saved classes not asked for yet, kept as JSON so saving writes them back.</summary>
-        private readonly Dictionary<string, JsonNode> unread = new Dictionary<string, JsonNode>();
         private readonly Dictionary<Type, IList> objects = new Dictionary<Type, IList>();
-        private DateTime? fileStamp;
-        private bool inWrite;
 
         private readonly RealmConfiguration config;
 
         private Realm(RealmConfiguration config)
         {
             this.config = config;
-            if (File.Exists(config.DatabasePath))
-            {
-                JsonObject root = JsonNode.Parse(File.ReadAllText(config.DatabasePath)).AsObject();
-                foreach (KeyValuePair<string, JsonNode> pair in root)
-                {
-                    unread[pair.Key] = pair.Value?.DeepClone();
-                }
-            }
-            fileStamp = Stamp(config.DatabasePath);
         }
 
-        public static Realm GetInstance(RealmConfiguration config = null)
+        public static Realm GetInstance(RealmConfiguration config)
         {
-            config = config ?? new RealmConfiguration();
             lock (open)
             {
-                if (open.TryGetValue(config.DatabasePath, out Realm realm) && realm.fileStamp == Stamp(config.DatabasePath))
+                if (!open.TryGetValue(config.DatabasePath, out Realm realm))
                 {
-                    return realm;
+                    realm = new Realm(config);
+                    open[config.DatabasePath] = realm;
                 }
-                realm = new Realm(config);
-                open[config.DatabasePath] = realm;
                 return realm;
             }
         }
@@ -79,7 +64,6 @@ namespace Realms
         /// </summary>
         public T Add<T>(T obj, bool update = false) where T : RealmObject
         {
-            EnsureInWrite();
             List<T> list = Objects<T>();
             if (list.Contains(obj)) return obj;
             PropertyInfo key = PrimaryKeyOf(typeof(T));
@@ -98,7 +82,6 @@ namespace Realms
         /// <summary>Deletes a stored object (inside Write); it is no longer valid.</summary>
         public void Remove(RealmObject obj)
         {
-            EnsureInWrite();
             if (obj == null || !objects.TryGetValue(obj.GetType(), out IList list) || !list.Contains(obj))
             {
                 throw new ArgumentException("The object is not stored in this realm");
@@ -107,38 +90,20 @@ namespace Realms
             obj.IsValid = false;
         }
 
-        /// <summary>Runs the changes, then saves the realm's file.</summary>
-        private void Write(Action action)
-        {
-            if (inWrite) throw new InvalidOperationException("The realm is already in a write transaction");
-            inWrite = true;
-            try
-            {
-                action();
-            }
-            finally
-            {
-                inWrite = false;
-            }
-            Save();
-        }
-
-        /// <summary>Runs the write at once; the returned task is already complete.</summary>
+        /// <summary>Runs the changes at once, then saves the realm's file; the returned task is already complete.</summary>
         public Task WriteAsync(Action action)
         {
-            Write(action);
+            action();
+            Save();
             return Task.CompletedTask;
         }
 
         private List<T> Objects<T>() where T : RealmObject
         {
             if (objects.TryGetValue(typeof(T), out IList list)) return (List<T>)list;
-            List<T> loaded = null;
-            if (unread.Remove(SchemaName(typeof(T)), out JsonNode node) && node != null)
-            {
-                loaded = node.Deserialize<List<T>>(jsonOptions);
-            }
-            loaded = loaded ?? new List<T>();
+            string path = config.DatabasePath;
+            JsonNode node = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path))?[SchemaName(typeof(T))] : null;
+            List<T> loaded = node?.Deserialize<List<T>>(jsonOptions) ?? new List<T>();
             objects[typeof(T)] = loaded;
             return loaded;
         }
@@ -146,28 +111,14 @@ namespace Realms
         private void Save()
         {
             JsonObject root = new JsonObject();
-            foreach (KeyValuePair<string, JsonNode> pair in unread)
-            {
-                root[pair.Key] = pair.Value?.DeepClone();
-            }
             foreach (KeyValuePair<Type, IList> pair in objects)
             {
                 root[SchemaName(pair.Key)] = JsonSerializer.SerializeToNode(pair.Value, pair.Value.GetType(), jsonOptions);
             }
             string path = config.DatabasePath;
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            string temp = path + ".tmp";
-            File.WriteAllText(temp, root.ToJsonString(jsonOptions));
-            File.Move(temp, path, true);
-            fileStamp = Stamp(path);
+            File.WriteAllText(path, root.ToJsonString(jsonOptions));
         }
-
-        private void EnsureInWrite()
-        {
-            if (!inWrite) throw new InvalidOperationException("Cannot change the realm outside a write transaction");
-        }
-
-        private static DateTime? Stamp(string path) => File.Exists(path) ? File.GetLastWriteTimeUtc(path) : (DateTime?)null;
 
         private static string SchemaName(Type type) => type.GetCustomAttribute<MapToAttribute>()?.Mapping ?? type.Name;
 

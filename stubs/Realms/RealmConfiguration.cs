@@ -7,10 +7,9 @@ namespace Realms
     {
         public string DatabasePath { get; }
 
-        /// <summary>Without a path the realm is "default.realm" in the working folder.</summary>
-        public RealmConfiguration(string optionalPath = null)
+        public RealmConfiguration(string path)
         {
-            DatabasePath = Path.GetFullPath(optionalPath ?? "default.realm");
+            DatabasePath = Path.GetFullPath(path);
         }
     }
 }
