@@ -1,10 +1,10 @@
 public enum LobbyScenes : byte
 {
     MENU = 100,
-    JOIN_ROOM = 100,
-    ROOM = 100,
-    DECK_SELECT = 100,
-    SETTINGS = 100
+    JOIN_ROOM,
+    ROOM,
+    DECK_SELECT,
+    SETTINGS
 }
 
 /// <summary>

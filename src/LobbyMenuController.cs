@@ -18,6 +18,7 @@ public class LobbyMenuController : MonoBehaviour
 
         // Everyone joins as a spectator and is promoted to player only if a seat remains.
         await LobbyRepository.Instance.JoinLobby(lobbyCodeField.text, PlayerUtils.CreateJoiningPlayer(playerName, "Spectator"));
+        if (LobbyRepository.Instance.GetLobby() == null) return;
 
         if (LobbyRepository.Instance.GetPlayerCount() < LobbyRepository.Instance.GetMaxPlayers()) {
             await LobbyRepository.Instance.UpdatePlayerData(PlayerUtils.CreatePlayerDataKVP(PlayerDataObjectKey.ROLE, "Player"));

@@ -177,7 +177,7 @@ public class LobbyRepository : MonoBehaviour
     }
 
     /// <summary>
-    /// Errors are only logged, so after a failed join joinedLobby keeps its previous value.
+    /// Errors are logged and leave joinedLobby null, so a failed join keeps no previous lobby.
     /// </summary>
     public async Task JoinLobby(string code, Player player)
     {
@@ -192,6 +192,7 @@ public class LobbyRepository : MonoBehaviour
         catch (LobbyServiceException e)
         {
             Debug.Log(e);
+            joinedLobby = null;
         }
     }
 

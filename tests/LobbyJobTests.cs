@@ -47,7 +47,14 @@ public class LobbyJobTests
     [Fact]
     public void Job2_GoodCodeJoinsAsPlayerWhileSeatsRemain()
     {
-        JoinAsCarol(CarolInMenuAndHanaHosts());
+        string code = CarolInMenuAndHanaHosts();
+        var log = new StringWriter();
+        Engine.LogOutput = log;
+        JoinAsCarol("ZZZZZZ");
+        Assert.Equal("scene lobbyMenu", Scene());
+        Assert.DoesNotContain("NullReferenceException", log.ToString());
+
+        JoinAsCarol(code);
 
         Assert.Equal("scene lobbyRoom", Scene());
         Assert.Equal(new[] { "M: Hana", "Carol" }, Names("PlayerCards"));
