@@ -27,9 +27,10 @@ public class Aura
         this.auraRange = auraRange;
         this.auraBuffId = auraBuffId;
 
-        // The aura subscribes to every character move. Nothing here unsubscribes, so the handler
-        // lives as long as the PathfindingController event does.
+        // The aura subscribes to every character move until its owner dies.
         PathfindingController.Instance.OnCharacterMoveResolve += UpdateAura_OnCharacterMoveResolve;
+        if (auraOwner is IHealthSystem ownerHealth)
+            ownerHealth.OnHealthDeath += (o, e) => PathfindingController.Instance.OnCharacterMoveResolve -= UpdateAura_OnCharacterMoveResolve;
 
         ApplyBuffToAdjacentAllies();
 
@@ -177,7 +178,8 @@ public class Aura
         else
         {
             Debug.Log($"unit is not already buffed, attempting to apply buff, range: {GridPosition.Distance(auraOwnerPosition, targetPosition)}");
-            if (distance > this.auraRange)
+            if (distance > this.auraRange || characterMoving as IFactionSystem == null || auraOwner as IFactionSystem == null
+                || (characterMoving as IFactionSystem).Faction != (auraOwner as IFactionSystem).Faction)
             {
 
             }

@@ -38,7 +38,7 @@ public class Card_CPR : ICardAction
         foreach (GridPosition charactersPositionOfVitality in charactersPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(charactersPositionOfVitality);
-            if (this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
+            if (unitReferences.FactionSystemReference == null || this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
                 validDeadPositions.Add(charactersPositionOfVitality);
             }

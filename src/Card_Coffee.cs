@@ -36,8 +36,8 @@ public class Card_Coffee : ICardAction
     }
 
     /// <summary>
-    /// Offers every character whose faction matches the player's; units with no faction system are
-    /// not handled here and would throw.
+    /// Offers every character whose faction matches the player's, and units with no faction system,
+    /// which ValidateAction also accepts.
     /// </summary>
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
@@ -46,7 +46,7 @@ public class Card_Coffee : ICardAction
         foreach (GridPosition charactersPositionOfVitality in charactersPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(charactersPositionOfVitality);
-            if (this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
+            if (unitReferences.FactionSystemReference == null || this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
                 validFriendlyPositions.Add(charactersPositionOfVitality);
             }
@@ -110,7 +110,7 @@ public class Card_Coffee : ICardAction
         PathfindingController.UnitReferences[] charactersPositionReferencesVitality = PathfindingController.Instance.GetAllCharacterReferenceOnGridPositionsPrimitive(charactersPositions);
         for (var index = 0; index < charactersPositionReferencesVitality.Length; index++)
         {
-            if (charactersPositionReferencesVitality[index].FactionSystemReference.Faction == this.playerController.Faction)
+            if (charactersPositionReferencesVitality[index].FactionSystemReference?.Faction == this.playerController.Faction)
             {
                 charactersPositionReferencesVitality[index].HealthSystemReference.Heal(COFFEE_HEAL);
                 
@@ -120,7 +120,7 @@ public class Card_Coffee : ICardAction
 
         // The animation is queued after the heals are applied, so state is already final when the
         // effect plays.
-        MainGameplayController.Instance.EnqueueSequentialAnimation(Coffee(charactersPositionsOfFriends.ToArray(), charactersPositionReferencesVitality.Where(r => r.FactionSystemReference.Faction == this.playerController.Faction).ToArray()));
+        MainGameplayController.Instance.EnqueueSequentialAnimation(Coffee(charactersPositionsOfFriends.ToArray(), charactersPositionReferencesVitality.Where(r => r.FactionSystemReference?.Faction == this.playerController.Faction).ToArray()));
     }
 
     /// <summary>

@@ -39,9 +39,8 @@ public class Card_DimSum : ICardAction
         foreach (GridPosition charactersPositionOfVitality in charactersPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(charactersPositionOfVitality);
-            // Every character must have a faction system here, or reading Faction throws;
-            // ValidateAction tolerates its absence but this list does not.
-            if (this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
+            // A character without a faction system is listed, as ValidateAction lets it be healed.
+            if (unitReferences.FactionSystemReference == null || this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
                 validFriendlyPositions.Add(charactersPositionOfVitality);
             }

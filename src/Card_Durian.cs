@@ -46,8 +46,8 @@ public class Card_Durian : ICardAction
         foreach (GridPosition charactersPositionOfVitality in charactersPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(charactersPositionOfVitality);
-            // Every character must have a faction system here, or reading Faction throws.
-            if (this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
+            // A character without a faction system is listed, as ValidateAction lets it be healed.
+            if (unitReferences.FactionSystemReference == null || this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
                 validFriendlyPositions.Add(charactersPositionOfVitality);
             }

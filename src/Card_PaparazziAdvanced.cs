@@ -25,7 +25,7 @@ public class Card_PaparazziAdvanced : ICardAction
 
     public GridHighlightType MainHighlight => GridHighlightType.Ally;
     public int SelectionCount => 2;
-    public int MandatorySelectionCount => 2;
+    public int MandatorySelectionCount => 1;
 
     public void Setup(FusionGameplayPlayerController playerController)
     {

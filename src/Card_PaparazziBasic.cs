@@ -24,7 +24,7 @@ public class Card_PaparazziBasic : ICardAction
 
     public GridHighlightType MainHighlight => GridHighlightType.Ally;
     public int SelectionCount => 2;
-    public int MandatorySelectionCount => 2;
+    public int MandatorySelectionCount => 1;
 
     public void Setup(FusionGameplayPlayerController playerController)
     {

@@ -46,7 +46,7 @@ public class Card_Spotlight : ICardAction
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(position);
 
-            if (playerController.Faction == unitReferences.FactionSystemReference.Faction)
+            if (unitReferences.FactionSystemReference != null && playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
                 continue;
             }

@@ -50,7 +50,7 @@ public partial class Projectile : NetworkBehaviour
                 projectileSpeed = Vector3.Distance(SpawnPosition, TargetPosition) / ProjectileFloatTime;
                 // Keeps the flight level at the raised spawn height instead of following the
                 // target's height.
-                targetPos.y = SpawnPosition.y;
+                targetPos.y = transform.position.y;
                 launched = true; 
                 hit = false;
                 _lastVisibleProjectile = ProjectileCount;
@@ -99,9 +99,7 @@ public partial class Projectile : NetworkBehaviour
         {
             return;
         }
-        // Setting launched here skips the count check on the authority, so its copies of the
-        // target and speed are not refreshed for this launch.
-        launched = true;
+        // The authority picks the launch up through the count check in FixedUpdate, as every peer does.
         SpawnPosition = spawnPosition;
         TargetPosition = targetPosition;
         ProjectileFloatTime = projectileFloatTime;

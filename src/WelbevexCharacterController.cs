@@ -210,10 +210,9 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
             {
                 Debug.LogError("Entry is null, character will TPOSE");
             }
-            // If no entry type is found, the error is logged but CreateInstance still runs, so a
-            // missing entry id throws here.
-            entryAction = Activator.CreateInstance(entry) as IEntry;
-            entryAction.Setup(this);
+            // If no entry type is found, the error is logged and the character has no entry action.
+            entryAction = entry == null ? null : Activator.CreateInstance(entry) as IEntry;
+            entryAction?.Setup(this);
 
             var encore = IEncore.GetEncoreType(EncoreId);
             if(encore != null)

@@ -155,6 +155,7 @@ public class ActionRuleTests
         Game.Click("Cell_0_0", "Cell_0_3");   // Drone Pilot, range 3
         Game.Do("wait 3");
         Assert.Equal(2, Game.Unit(0, 3).CurrentHealth);
+        Assert.Equal(new Vector3(-200, -200, -200), UnityEngine.Object.FindObjectOfType<Projectile>().transform.position);   // flew, hit, parked
         WelbevexCharacterController dancer = Game.Unit(5, 5);
         Game.Main.RPC_WelbevexAction(dancer.Object, new[] { new GridPositionFusion(new GridPosition(6, 6)) }, Game.P1, new WelbevexActionNetworkStruct(ActionKeys.ATTACK));
         Assert.Equal((3, 2), (Game.Unit(6, 6).CurrentHealth, Game.Me.CurrentStamina));
@@ -201,6 +202,15 @@ public class BuffRuleTests
         Game.Click("Cell_5_5", "Cell_5_4");   // and one walking into range gets it
         Game.Do("wait 2");
         Assert.True(Game.Unit(5, 4).Untargetable);
+        Game.Main.SpawnCharacter(new GridPosition(4, 6), (PlayerRef)1, 7);
+        Game.Click("EndTurnButton");
+        Game.Do("remote Bob rpc RPC_WelbevexAction 4,6 4,5 me MOVEMENT", "wait 2");
+        Assert.False(Game.Unit(4, 5).Untargetable);   // an enemy walking in does not get it
+        Game.Unit(4, 4).Damage(10);
+        Game.Do("remote Bob endturn", "wait 5");
+        Game.Click("Cell_3_6", "Cell_3_4");
+        Game.Do("wait 2");
+        Assert.False(Game.Unit(3, 4).Untargetable);   // nor an ally, once the owner is dead
     }
 
     [Fact]
@@ -236,6 +246,10 @@ public class BuffRuleTests
         Assert.Equal(0, Game.Unit(3, 3).AttackDamage);
         Game.Do("remote Bob endturn");
         Assert.Equal(2, Game.Unit(3, 3).AttackDamage);
+        Game.Hand(5, 13);
+        Game.Click("HandSlot_0/UnitCard(Clone)", "Cell_0_0");   // no enemy next to it: the enemy pick is optional
+        Game.Do("wait 3");
+        Assert.Equal(13, Game.Unit(0, 0).CharacterId);
     }
 
     [Fact]
