@@ -10,6 +10,11 @@ using UnityEngine;
 /// </summary>
 public class FusionClientInputs : SimulationBehaviour, INetworkRunnerCallbacks
 {
+	// A right-click press is kept from its frame until the next input tick sends it, once.
+	private bool rightClickPressed;
+
+	void Update() => rightClickPressed |= Input.GetKeyDown(KeyCode.Mouse1);
+
 	public void OnInput(NetworkRunner runner, NetworkInput input)
 	{
 		var data = new NetworkInputData();
@@ -25,9 +30,8 @@ public class FusionClientInputs : SimulationBehaviour, INetworkRunnerCallbacks
 		data.jump = Input.GetKey(KeyCode.X);
 		data.resetPos = Input.GetKey(KeyCode.R);
 
-		// GetKeyDown is true only on the frame of the press, so a click can be missed if no input
-		// tick happens in that frame.
-		data.rightClick = Input.GetKeyDown(KeyCode.Mouse1);
+		data.rightClick = rightClickPressed;
+		rightClickPressed = false;
 
 		input.Set(data);
 	}

@@ -185,6 +185,7 @@ public class GameplayCanvasController : MonoBehaviour, INetworkRunnerCallbacks
             }
         }
 
+        if (previouslyKnownPlayer == null) return;
         var currPlayer = previouslyKnownPlayer;
         string playerName = "YOU!";
         // The local player's own turn shows "YOU!". Everyone else shows their networked name.

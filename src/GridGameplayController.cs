@@ -195,11 +195,11 @@ public class GridGameplayController : GridController
 
     private bool IsOutOfBounds(GridPosition gp)
     {
-        if (gp.x < 0 || gp.x > gridWidth)
+        if (gp.x < 0 || gp.x >= gridWidth)
         {
             return true;
         }
-        if (gp.y < 0 || gp.y > gridHeight)
+        if (gp.y < 0 || gp.y >= gridHeight)
         {
             return true;
         }

@@ -165,6 +165,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             // If turns animations are taking a Long while, cancel out the handler
             if (animationSequentialHandler != null && Time.time - animTimeStart > 20f)
             {
+                StopCoroutine(animationSequentialHandler);
                 animationSequentialHandler = null;
             }
 
@@ -178,6 +179,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
                 {
                     IEnumerator animation = animationSequentialQueue.Dequeue();
                     animationSequentialHandler = RunAnimation(animation);
+                    animTimeStart = Time.time;
                     StartCoroutine(animationSequentialHandler);
                     IsSequentialAnimating = true;
                 }
@@ -206,8 +208,6 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
     public void EnqueueSequentialAnimation(IEnumerator animationCoroutine)
     {
         animationSequentialQueue.Enqueue(animationCoroutine);
-
-        animTimeStart = Time.time;
     }
 
     public void EnqueueConcurrentAnimation(IEnumerator animationCoroutine)
@@ -240,11 +240,24 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return;
         }
 
+        var playerController = playerControllerReferences[sender];
+        var cardData = CardModel.GetCardData(characterId);
+        var cardAction = cardData?.Type == CardType.Unit ? cardData.CardAction : null;
+        var unitCard = cardAction == null ? null : System.Activator.CreateInstance(cardAction) as ICardAction;
+        unitCard?.Setup(playerController);
+        if (unitCard == null || playerController.CurrentStamina < unitCard.StaminaCost || !unitCard.ValidateAction(new GridPosition[] { new GridPosition(gpf) }))
+        {
+            Log.Debug("Player attempting to create a unit without its card, the stamina or a valid cell. Not a valid input.");
+            return;
+        }
+
+        playerController.SetCurrentStamina(playerController.CurrentStamina - unitCard.StaminaCost);
         SpawnCharacter(new GridPosition(gpf), sender, characterId);
     }
 
     /// <summary>
     /// Selects an action from the designated character, and executes that action if and only if: 
+    ///     0. it is the sender's turn and the character is of the sender's faction
     ///     1. the action is not blocked for the character or the player
     ///     2. The character and the player have sufficient stamina to execute the action
     ///     3. The target squares are valid for the action
@@ -254,6 +267,12 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
     {
         var playerController = playerControllerReferences[sender];
         var sourceCharacter = welbevexCharacterControllerReferences[source];
+
+        if (sender != CurrentPlayerTurn || sourceCharacter.Faction != playerController.Faction)
+        {
+            Debug.LogError("Player attempting to act when its not their turn or with a character that isn't theirs. Not a valid input.");
+            return;
+        }
 
         bool actionBlocked = false;
         switch (welbevexAction.action)
@@ -339,6 +358,12 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return;
         }
 
+        if (sender != CurrentPlayerTurn || pregameUnitSelected)
+        {
+            Debug.LogError("Player attempting to place an initial unit out of turn or a second time. Not a valid input.");
+            return;
+        }
+
         if (!pregameUnitIds.Contains(cardId))
         {
             Debug.LogError("Player requested a card which isn't among the 3 allowed cards");
@@ -348,8 +373,10 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         var playerController = playerControllerReferences[sender];
         var gps = targetGridPositions.Select(gpf => new GridPosition(gpf)).ToArray();
         var gpsStr = string.Join(" | ", gps.Select(gp => gp.ToString()));
-        var targettedCard = ICardAction.GetBlank();
-        var stamCost = targettedCard.StaminaCost;
+        var targettedCard = System.Activator.CreateInstance(CardModel.GetCardData(cardId).CardAction) as ICardAction;
+        targettedCard.Setup(playerController);
+        // The initial unit is free, as the random bench-warmer unit is.
+        var stamCost = 0;
 
         if (!targettedCard.ValidateAction(gps))
         {

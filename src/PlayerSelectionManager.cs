@@ -340,14 +340,14 @@ public class PlayerSelectionManager : MonoBehaviour
                 if (playerSelection.GetCurrentAction() is ICardAction cardAction)
                 {
                     // A card whose mandatory picks are satisfied but which still allows optional
-                    // picks is played early, once no further valid position remains. Unlike the
-                    // branch above, this does not set isAwaitingAcknowledge.
+                    // picks is played early, once no further valid position remains.
                     if (playerSelection.GetCurrentSelectedGridPositions().Length >= cardAction.MandatorySelectionCount)
                     {
                         var options = cardAction.GetValidPositionsPrimitive(playerSelection.GetCurrentSelectedGridPositions());
                         if (options.Count == 0)
                         {
                             MainGameplayController.Instance.RPC_PlayCard(thisPlayer.Runner.LocalPlayer, playerSelection.GetCurrentSelectedGridPositions(), playerSelection.GetCurrentSelectedCard());
+                            isAwaitingAcknowledge.Value = true;
                             playerSelection.TotalDeselect();
                             GridCellHighlightReset();
                             HandGreenlightReset();
@@ -430,10 +430,8 @@ public class PlayerSelectionManager : MonoBehaviour
             bool thisActionValid = false;
             if (thisAction != null)
             {
-                // Unlike the other checks, this one does not test StaminaSystem for null before
-                // reading it.
                 thisActionValid = !ActionBlockCheck(thisAction,thisPlayer) && !ActionBlockCheck(thisAction, units.CharacterReference) &&
-                                  thisPlayer.CurrentStamina >= thisAction.StaminaCost && units.StaminaSystem.CurrentStamina >= thisAction.StaminaCost &&
+                                  thisPlayer.CurrentStamina >= thisAction.StaminaCost && units.StaminaSystem != null && units.StaminaSystem.CurrentStamina >= thisAction.StaminaCost &&
                                   PrimitiveDeepValidateAction(thisAction);
             }
             hasValidActions |= thisActionValid;
@@ -559,7 +557,7 @@ public class PlayerSelectionManager : MonoBehaviour
             if (thisAction != null)
             {
                 thisActionValid = !ActionBlockCheck(thisAction, thisPlayer) && !ActionBlockCheck(thisAction, unitReferences.CharacterReference) &&
-                                    thisPlayer.CurrentStamina >= thisAction.StaminaCost && unitReferences.StaminaSystem.CurrentStamina >= thisAction.StaminaCost
+                                    thisPlayer.CurrentStamina >= thisAction.StaminaCost && unitReferences.StaminaSystem != null && unitReferences.StaminaSystem.CurrentStamina >= thisAction.StaminaCost
                                     && PrimitiveDeepValidateAction(thisAction);
             }
             if (!thisActionValid)
@@ -705,9 +703,8 @@ public class PlayerSelectionManager : MonoBehaviour
         {
             if (PathfindingController.Instance.GetOccupantOnGridPrimitive(thisCell) == Occupant.Character)
             {
-                // Every character cell is expected to have a faction component here. The
-                // null-faction case allowed in GridFreshSelection would fail at this line.
-                if (PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(thisCell).FactionSystemReference.Faction
+                // A character without a faction component is shown as an enemy.
+                if (PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(thisCell).FactionSystemReference?.Faction
                     == thisPlayer.Faction)
                 {
                     friendlyOccupied.Add(thisCell);
@@ -755,9 +752,8 @@ public class PlayerSelectionManager : MonoBehaviour
 
         foreach (GridPosition thisPosition in allpossible)
         {
-            // Candidates are tested as the first element of a new sequence, not appended to the
-            // current selection. The card path appends them instead.
-            if (PrimitiveDeepValidateAction(currentAction,new GridPositionFusion[] { new GridPositionFusion(thisPosition) }))
+            // Candidates are appended to the current selection, as on the card path.
+            if (PrimitiveDeepValidateAction(currentAction, playerSelection.GetCurrentSelectedGridPositions().Append(new GridPositionFusion(thisPosition)).ToArray()))
             {
                 fusedAllpossible.Add(thisPosition);
             }
@@ -795,8 +791,9 @@ public class PlayerSelectionManager : MonoBehaviour
         foreach (var characterPosition in allFactionPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(characterPosition);
-            // Enemy units are never highlighted at the start of a selection.
-            if (thisPlayer.Faction != unitReferences.FactionSystemReference.Faction) { continue; }
+            // Enemy units are never highlighted at the start of a selection; units without a
+            // faction component can be selected by either player, as in GridFreshSelection.
+            if (unitReferences.FactionSystemReference != null && thisPlayer.Faction != unitReferences.FactionSystemReference.Faction) { continue; }
             bool hasValidActions = false;
 
             foreach (ActionKeys action in Enum.GetValues(typeof(ActionKeys)))

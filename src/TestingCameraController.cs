@@ -50,8 +50,8 @@ public class TestingCameraController : MonoBehaviour
         if (Input.GetKey(KeyCode.Mouse1))
         {
             // Rotation only changes while the right mouse button is held down.
-            xMouseRot += Input.GetAxis("Mouse X") * mouseSensitivity * Time.deltaTime;
-            yMouseRot += -Input.GetAxis("Mouse Y") * mouseSensitivity * Time.deltaTime;
+            xMouseRot += Input.GetAxis("Mouse X") * mouseSensitivity;
+            yMouseRot += -Input.GetAxis("Mouse Y") * mouseSensitivity;
         }
         //Half Speed
         if(Input.GetKey(KeyCode.LeftShift))

@@ -26,5 +26,10 @@ public class ActionJobTests
         Assert.Equal(2, Game.Unit(1, 5).CurrentHealth);
         Assert.Contains("UnitHealth: \"2\"", Game.Screen());
         Assert.Equal((1, 0), (Game.Me.CurrentStamina, Game.Unit(1, 4).CurrentStamina));
+
+        Game.Do("remote Bob rpc RPC_WelbevexAction 1,5 2,5 me MOVEMENT");   // Bob, out of turn
+        Game.Main.RPC_WelbevexAction(Game.Unit(1, 5).Object, new[] { new GridPositionFusion(new GridPosition(2, 5)) }, Game.P1, new WelbevexActionNetworkStruct(ActionKeys.MOVEMENT));   // Bob's unit
+        Game.Do("wait 2");
+        Assert.NotNull(Game.Unit(1, 5));
     }
 }

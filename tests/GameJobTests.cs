@@ -16,9 +16,12 @@ public class GameJobTests
         Assert.Equal(new[] { 1, 2 }, reserved.Take(2).Select(p => PathfindingController.Instance.GetPlayerReferencesOnGridPositionPrimitive(p).FusionGameplayPlayerController.PlayerRef.RawEncoded));
 
         Game.Do("remote Bob ready");   // player 1's bench turn ends at once with a random bench unit
+        Game.Do("remote Bob rpc RPC_PlayInitialUnit me 6,6 501", "remote Bob rpc RPC_PlayInitialUnit me 5,5 7");   // Bob picks his, once
+        Game.Main.RPC_PlayInitialUnit(Game.P1, new[] { new GridPositionFusion(new GridPosition(0, 0)) }, 7);   // not player 1's turn
         Game.Do("remote Bob endturn", "wait 3");
         WelbevexCharacterController[] units = Game.Units();
         Assert.Equal(new[] { 1, 2 }, units.Select(u => u.Faction).OrderBy(f => f));
+        Assert.Equal(501, Game.Unit(6, 6).CharacterId);
         Assert.All(units, u => Assert.Contains(u.CharacterId, StaticGameProperties.PREGAME_UNIT_IDS));
         Assert.Equal(1, Game.Main.CurrentTurnCycle);
         string screen = Game.Screen();

@@ -100,6 +100,8 @@ public class CardRuleTests
         Game.Do("wait 3");
         Assert.Equal((3, 3), (Game.Unit(3, 3).CurrentHealth, Game.Unit(3, 4).CurrentHealth));
         Assert.Equal((0, 10000, 3), (Game.Me.CurrentStamina, Game.Me.PlayerHand[0], Game.Bob.CurrentStamina));
+        Game.Main.RPC_SpawnUnit(new GridPositionFusion(new GridPosition(6, 6)), Game.P1, 7);   // a unit costs its card's stamina
+        Assert.Null(Game.Unit(6, 6));
     }
 
     [Fact]

@@ -56,6 +56,11 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) c.Stop();
+        }
+
         internal void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray()) c.Stop();
