@@ -613,14 +613,12 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
             return;
         }
         CurrentHealth += HealAmount;
-        HealthEventArgs healthEventArgs = new HealthEventArgs();
-        OnHealthChange?.Invoke(this, healthEventArgs);
-        // The clamp comes after OnHealthChange has fired, so listeners can briefly see health
-        // above the maximum.
         if (CurrentHealth > CurrentMaxHealth)
         {
             CurrentHealth = CurrentMaxHealth;
         }
+        HealthEventArgs healthEventArgs = new HealthEventArgs();
+        OnHealthChange?.Invoke(this, healthEventArgs);
     }
 
     //ANIMATOR WORK

@@ -23,6 +23,12 @@ public class WelbevexInterface : MonoBehaviour
         UpdateUI();
     }
 
+    private void OnDestroy()
+    {
+        // The instance that .material made for this label goes with it.
+        Destroy(nameBackgroundMesh.material);
+    }
+
     private void UpdateUI_OnUpdateCharacterUI(object sender, System.EventArgs e)
     {
         UpdateUI();    
