@@ -33,11 +33,11 @@ public class ExistingMapUIController : MonoBehaviour
         if (map.IsValid && GridMakerController.Instance.GetId() == map.Id.ToString()) {
             buttonImage.color = darkGreen;
             buttonText.color = lightBlue;
-            buttonText.text = "SAVE";
+            buttonText.text = GridMakerConstants.save;
         } else if (buttonText != null && buttonImage != null && buttonImage.color != lightBlue) {
             buttonImage.color = lightBlue;
             buttonText.color = darkBlue;
-            buttonText.text = "EDIT";
+            buttonText.text = GridMakerConstants.edit;
         }
     }
 
