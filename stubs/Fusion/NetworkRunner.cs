@@ -29,7 +29,7 @@ namespace Fusion
         private readonly List<NetworkObject> _objects = new List<NetworkObject>();
         private SessionInfo _session;
         private PlayerRef _localPlayer;
-        private int _lastPlayer;
+        private int _nextPlayer;
         private uint _lastId;
         private int _tick;
         private int _scene = -1;
@@ -279,7 +279,7 @@ namespace Fusion
         // Server: a player joins (local is the runner of this process playing as it, null for a remote player).
         private PlayerRef Join(NetworkRunner local)
         {
-            PlayerRef player = _lastPlayer++;
+            PlayerRef player = _nextPlayer++;
             if (local != null)
             {
                 local._player = player;
