@@ -197,7 +197,7 @@ namespace UnityEngine
             object y = c.routine.Current;
             if (y is IEnumerator e) y = c.owner.StartCoroutine(e);
             c.waitingFor = y;
-            if (y is WaitForSeconds w2) c.resumeAt = Now + w2.seconds;
+            if (y is WaitForSeconds wait) c.resumeAt = Now + wait.seconds;
             if (y is Coroutine child && !child.done) child.waiters.Add(c);
         }
 
