@@ -29,10 +29,10 @@ public class CameraController : MonoBehaviour
         // Displacement is negated so the view moves opposite to the mouse drag.
         float x = -mouseDisplacement.Value.x;
         float y = -mouseDisplacement.Value.y;
-        Vector3 transform = maincam.transform.position;
+        Vector3 cameraPosition = maincam.transform.position;
 
-        float rawHorizNewPos = transform.x + x * camSpeedMult * Time.deltaTime;  
-        float rawVertNewPos = transform.z + y * camSpeedMult * Time.deltaTime;  
+        float rawHorizNewPos = cameraPosition.x + x * camSpeedMult * Time.deltaTime;  
+        float rawVertNewPos = cameraPosition.z + y * camSpeedMult * Time.deltaTime;  
 
         // Clamp ranges stay at zero until PlaceCamera runs, pinning the camera to the origin
         // before then.
