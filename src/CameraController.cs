@@ -56,14 +56,14 @@ public class CameraController : MonoBehaviour
         float ray = semicircleRadius / Mathf.Sin(xRot);
 
         // Cells are two units apart, so a 4 wide grid has its centre at (4 - 1) * 2 / 2 = 3.
-        float widthOffset = (width - 1) * 2 / 2.0f;
-        float heightOffset = (height - 1) * 2 / 2.0f;
+        float widthOffset = (width - 1) * GridMakerConstants.cellSize / 2.0f;
+        float heightOffset = (height - 1) * GridMakerConstants.cellSize / 2.0f;
         
 
         float z = heightOffset - Mathf.Sqrt(Mathf.Pow(ray, 2) - Mathf.Pow(semicircleRadius, 2));
 
 
-        maincam.transform.SetPositionAndRotation(new Vector3(widthOffset + xOffset, 10, z + zOffset), Quaternion.Euler(45, 0, 0));
+        maincam.transform.SetPositionAndRotation(new Vector3(widthOffset + xOffset, GridMakerConstants.cameraControllerHeight, z + zOffset), Quaternion.Euler(45, 0, 0));
 
         // An 8 by 5 grid with padding 2 gets an orthographic size of 10.
         float maxDim = Mathf.Max(width, height);
