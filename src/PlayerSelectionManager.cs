@@ -25,7 +25,7 @@ public class PlayerSelectionManager : MonoBehaviour
     [SerializeField] IntegerVariable validCardsCount;
     [SerializeField] IntegerVariable validCellsCount;
 
-    private float cardClicked=0f;
+    private float clickCooldownEnd=0f;
     
     private PlayerGameplaySelection playerSelection;
     private GridCell previouslyKnownMouseOver;
@@ -132,11 +132,11 @@ public class PlayerSelectionManager : MonoBehaviour
 
         // A shared 0.1 s cooldown for grid and card clicks. It is armed before the validity and
         // turn checks, so a rejected click still blocks the next click for 0.1 s.
-        if (cardClicked > Time.time) {
+        if (clickCooldownEnd > Time.time) {
             Debug.Log("clickcooldown");
             return;
         }
-        this.cardClicked = Time.time +.1f;
+        this.clickCooldownEnd = Time.time +.1f;
 
         if (!MainGameplayController.Instance.IsInputValid) { Debug.LogError("Not input Valid"); return; }
         if (!isLocalPlayerTurn.Value) { Debug.LogError("Not your turn"); return; }
@@ -170,12 +170,12 @@ public class PlayerSelectionManager : MonoBehaviour
 
         // This uses the same timestamp as grid clicks. A card click within 0.1 s of a cell click
         // is ignored.
-        if (cardClicked > Time.time)
+        if (clickCooldownEnd > Time.time)
         {
             Debug.Log("clickcooldown");
             return;
         }
-        this.cardClicked = Time.time + .1f;
+        this.clickCooldownEnd = Time.time + .1f;
 
         if (!MainGameplayController.Instance.IsInputValid) { Debug.LogError("Not input Valid"); return; }
         if (!isLocalPlayerTurn.Value) { Debug.Log("Not your turn"); return; }
