@@ -105,13 +105,11 @@ public class PlayerSelectionManager : MonoBehaviour
         // PlayerGameplaySelection defines it. Highlights are rebuilt from whatever is left.
         playerSelection.DeselectLast();
 
-        var cellsToHighlight = GetAllValidCells();
-        GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+        GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
 
 
-        var allValidCards = GetAllValidCards();
-        HandGreenlightSet(allValidCards);
+        HandGreenlightSet(GetAllValidCards());
         hasSelection.Value = playerSelection.HasSelection();
     }
 
@@ -244,11 +242,9 @@ public class PlayerSelectionManager : MonoBehaviour
         isAwaitingAcknowledge.Value = false;
         if (MainGameplayController.Instance.IsInputValid)
         {
-            var cellsToHighlight = GetAllValidCells();
-            GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+            GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
-            var allValidCards = GetAllValidCards();
-            HandGreenlightSet(allValidCards);
+            HandGreenlightSet(GetAllValidCards());
         }
     }
 
@@ -259,11 +255,9 @@ public class PlayerSelectionManager : MonoBehaviour
         // highlights.
         if(e.NextPlayer == this.thisPlayer.Runner.LocalPlayer)
         {
-            var cellsToHighlight = GetAllValidCells();
-            GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+            GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
-            var allValidCards = GetAllValidCards();
-            HandGreenlightSet(allValidCards);
+            HandGreenlightSet(GetAllValidCards());
         }
     }
 
@@ -271,11 +265,9 @@ public class PlayerSelectionManager : MonoBehaviour
     {
         if(isLocalPlayerTurn.Value)
         {
-            var cellsToHighlight = GetAllValidCells();
-            GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+            GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
-            var allValidCards = GetAllValidCards();
-            HandGreenlightSet(allValidCards);
+            HandGreenlightSet(GetAllValidCards());
         }
     }
 
@@ -290,11 +282,9 @@ public class PlayerSelectionManager : MonoBehaviour
         // nothing is sent.
         if(!playerSelection.HasActionSelection())
         {
-            var cellsToHighlight = GetAllValidCells();
-            GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+            GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
-            var allValidCards = GetAllValidCards();
-            HandGreenlightSet(allValidCards);
+            HandGreenlightSet(GetAllValidCards());
             return;
         }
         else
@@ -356,11 +346,9 @@ public class PlayerSelectionManager : MonoBehaviour
                     }
                 }
 
-                var cellsToHighlight = GetAllValidCells();
-                GridGameplayController.Instance.RedrawCellHighlights(cellsToHighlight);
+                GridGameplayController.Instance.RedrawCellHighlights(GetAllValidCells());
 
-                var allValidCards = GetAllValidCards();
-                HandGreenlightSet(allValidCards);
+                HandGreenlightSet(GetAllValidCards());
             }
         }
     }
