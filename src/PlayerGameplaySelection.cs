@@ -197,7 +197,6 @@ internal class PlayerGameplaySelection
     /// </summary>
     public void SelectNextPosition(GridPosition position)
     {
-        GridPositionFusion toSelect = new GridPositionFusion(position);
-        currentSelectedPositions.Add(toSelect);
+        currentSelectedPositions.Add(new GridPositionFusion(position));
     }
 }
