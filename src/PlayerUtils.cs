@@ -15,7 +15,7 @@ public static class PlayerUtils
     public static Player CreateJoiningPlayer(string name, string role)
     {
         // A new player always starts with ReadyStatus "No". The deck key is not set here.
-        var player = new Player()
+        return new Player()
         {
             Data = new Dictionary<string, PlayerDataObject>()
             {
@@ -24,7 +24,6 @@ public static class PlayerUtils
                 {PlayerDataObjectKey.READY_STATUS, CreatePlayerDataObject(PlayerDataObject.VisibilityOptions.Public , "No") }
             }
         };
-        return player;
     }
 
     /// <summary>
