@@ -108,15 +108,15 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         playerControllerReferences = new Dictionary<PlayerRef, FusionGameplayPlayerController>();
 
         Dictionary<PlayerRef, PlayerInfo> allPlayerInfo = FusionStagingServerController.Instance.GetPlayerListMap();
-        PlayerRef[] states = turnSystem.GetActivePlayers();
+        PlayerRef[] players = turnSystem.GetActivePlayers();
 
         GridPosition[] reservedPositions = GridGameplayController.Instance.GetReservedPlayerPositions;
 
-        for (int i = 0; i < states.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
-            SpawnPlayer(states[i], allPlayerInfo, reservedPositions[i]);
+            SpawnPlayer(players[i], allPlayerInfo, reservedPositions[i]);
 
-            gameStartReadyCheck[states[i]] = false;
+            gameStartReadyCheck[players[i]] = false;
         }
 
         activePlayers = new List<PlayerRef>();
