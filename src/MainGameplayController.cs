@@ -483,9 +483,6 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
                 CurrentPlayerTurn = turnSystem.GetCurrentPlayerTurn();
                 OnTurnEndResolve?.Invoke(this, turnEventArgs);
 
-                var nextPlayerController = playerControllerReferences[CurrentPlayerTurn];
-                var deck = playerControllerReferences[CurrentPlayerTurn].ServerSidePlayerDeck;
-
                 pregameUnitSelected = false;
                 OnTurnStart?.Invoke(this, turnEventArgs);
                 TurnTimer = TickTimer.CreateFromSeconds(Runner, StaticGameProperties.TURN_DURATION);
@@ -617,8 +614,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return;
         }
 
-        var o = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(gpf));
-        var occupant = o.WelbevexCharacterController;
+        var occupant = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(gpf)).WelbevexCharacterController;
         
         if (occupant == null)
         {
@@ -626,7 +622,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return;
         }
 
-        var buff = occupant.ApplyBuff(buffId);
+        occupant.ApplyBuff(buffId);
     }
 
     [Rpc(RpcSources.All, RpcTargets.StateAuthority)]
@@ -639,8 +635,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
             return;
         }
 
-        var o = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(gpf));
-        var occupant = o.WelbevexCharacterController;
+        var occupant = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(new GridPosition(gpf)).WelbevexCharacterController;
 
         if (occupant == null)
         {
@@ -664,7 +659,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
 
         var controller = playerControllerReferences[targetPlayer];
 
-        var buff = controller.ApplyBuff(buffId);
+        controller.ApplyBuff(buffId);
     }
 
     [Rpc(RpcSources.All, RpcTargets.StateAuthority)]
@@ -768,7 +763,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         }
 
 
-        var targetedCharacter = Runner.Spawn(characterPrefab,
+        return Runner.Spawn(characterPrefab,
                             new Vector3(gp.x * 2, 1f, gp.y * 2),  // not sure why 1
                             Quaternion.identity,
                             pref,
@@ -777,9 +772,6 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
                                                                                         gp, 
                                                                                         pref,
                                                                                         characterId); });
-
-        return targetedCharacter;
-
     }
 
     private void CharacterControllerInitialize_BeforeSpawn(NetworkRunner runner, 
@@ -840,7 +832,6 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         welbevexCharacterControllerReferences[NO] = welbevexController;
 
         // Give the character all of it's classes buffs
-        var faction = ((IFactionSystem)welbevexController).Faction;
         var buff = welbevexController.ApplyBuff(100000);
         buff.AddListener_OnGame(pref, BuffListenerType.TurnEndResolve);
 
@@ -906,9 +897,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
 
         GameObject targetProjectileReference = Projectile.GetProjectileGameObject(projectileId);
 
-        NetworkObject newProjectile = Runner.Spawn(targetProjectileReference, new Vector3(-100f, -100f, -100f), Quaternion.identity);
-
-        return newProjectile;
+        return Runner.Spawn(targetProjectileReference, new Vector3(-100f, -100f, -100f), Quaternion.identity);
     }
 
     #endregion
