@@ -703,7 +703,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         }
 
         Runner.Spawn(playerControllerPrefab,
-                     new Vector3(position.x * 2, 1f, position.y * 2),
+                     new Vector3(position.x * GridMakerConstants.cellSize, 1f, position.y * GridMakerConstants.cellSize),
                      Quaternion.identity,
                      pref,
                      (runner, NO) => { PlayerControllerInitialize_BeforeSpawn(runner, NO, pref, allPlayerInfo, position); });
@@ -764,7 +764,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
 
 
         return Runner.Spawn(characterPrefab,
-                            new Vector3(gp.x * 2, 1f, gp.y * 2),  // not sure why 1
+                            new Vector3(gp.x * GridMakerConstants.cellSize, 1f, gp.y * GridMakerConstants.cellSize),  // not sure why 1
                             Quaternion.identity,
                             pref,
                             (Runner, NO) => { CharacterControllerInitialize_BeforeSpawn(Runner, 
@@ -937,7 +937,7 @@ public class MainGameplayController : NetworkBehaviour, ITurnSystem, INetworkRun
         }
 
         Runner.Spawn(wallPrefab,
-                     new Vector3(position.x * 2, 1f, position.y * 2),
+                     new Vector3(position.x * GridMakerConstants.cellSize, 1f, position.y * GridMakerConstants.cellSize),
                      Quaternion.identity,
                      default,
                      (Runner, NO) => { WallControllerInitialize_BeforeSpawn(Runner, NO, position, 0); });
