@@ -65,7 +65,7 @@ public class TestingMainController : NetworkBehaviour
 		{
 
 			// Each grid cell is 2 world units wide. For example, gp (3, 4) gives (6, 1, 8).
-			Vector3 pos = new Vector3((gp.x) *2, 1f, (gp.y) * 2);
+			Vector3 pos = new Vector3((gp.x) * GridMakerConstants.cellSize, 1f, (gp.y) * GridMakerConstants.cellSize);
 			// The onBeforeSpawned callback fills in the character's state before it is copied to
 			// the network.
 			NetworkObject networkObj = Runner.Spawn
