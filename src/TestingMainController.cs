@@ -68,7 +68,7 @@ public class TestingMainController : NetworkBehaviour
 			Vector3 pos = new Vector3((gp.x) * GridMakerConstants.cellSize, 1f, (gp.y) * GridMakerConstants.cellSize);
 			// The onBeforeSpawned callback fills in the character's state before it is copied to
 			// the network.
-			NetworkObject networkObj = Runner.Spawn
+			return Runner.Spawn
 				(characterPrefab, 
 				pos, 
 				Quaternion.identity, 
@@ -76,8 +76,6 @@ public class TestingMainController : NetworkBehaviour
 				onBeforeSpawned: (Runner, NO) => 
 					CharacterControllerInitialize_BeforeSpawn(Runner, NO, gp, pref, characterId) //NOTE: the reason this line has a lot of parameters is that we decided to not 
 				);                                                                               //have chars have connections to non-static. It is definitely a cross referencing
-			
-			return networkObj;
 		}
 
 	}
@@ -141,7 +139,6 @@ public class TestingMainController : NetworkBehaviour
 
 
 		//Set Material of Character If Needed
-		int characterFaction = (chara as IFactionSystem).Faction;
 
 
 		// Team colour comes from the player's raw encoded value: 1 is green, 2 is purple, 3 is
