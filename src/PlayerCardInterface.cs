@@ -68,7 +68,7 @@ public class PlayerCardInterface : MonoBehaviour
         // card for highlights, and the card gets the cell so clicks are forwarded to it.
         if (occupantCell != null)
         {
-            AttachedPlayerGridCell = (object)occupantCell as GridCellPlayer;
+            AttachedPlayerGridCell = occupantCell as GridCellPlayer;
             AttachedPlayerGridCell.SetAttachedPlayerCard(this);
         }
 
