@@ -102,13 +102,13 @@ public class ConsoleCommands : SimulationBehaviour
 
         Match match = Regex.Match(command, pattern);
 
-        string v1 = match.Value.ToUpper();
+        string commandWord = match.Value.ToUpper();
         // Everything after the first space is split on single spaces, so double spaces produce
         // empty entries.
         string[] restOfStri = command.Substring(command.IndexOf(' ') + 1).Split(new char[] { ' ' });
 
 
-        switch (v1)
+        switch (commandWord)
         {
             // Handling Spawn
             case "SPAWN":
