@@ -33,7 +33,7 @@ public class TestingStagingController : MonoBehaviour, INetworkRunnerCallbacks
             SessionName = "dummy session",
             GameMode = GameMode.Host,
             SceneManager = _instanceRunner.gameObject.AddComponent<NetworkSceneManagerDefault>(),
-            Scene = 9,  //testing main scene
+            Scene = GameScenes.testingMain,  //testing main scene
         }); ;
     }
 
