@@ -354,7 +354,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         int emptyBuffIndex = -1;
         // The first slot whose id is 0 is free. An id of 0 marks an empty slot everywhere in this
         // class, so 0 cannot be a real buff id.
-        NetworkedBuff[] netBuffArray = ((IBuffSystem)this).Buffs.ToArray();
+        NetworkedBuff[] netBuffArray = Buffs.ToArray();
         for (int x = 0; x < netBuffArray.Length; x++)
         {
             if (netBuffArray[x].BuffId == 0)
@@ -373,7 +373,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
 
         //Get that buff sweet id
         Debug.Log($"Applying server-synched-buff on index: {emptyBuffIndex} with buff id {buffId}");
-        ((IBuffSystem)this).Buffs.Set(emptyBuffIndex, new NetworkedBuff(buffId));
+        Buffs.Set(emptyBuffIndex, new NetworkedBuff(buffId));
 
         //Dont need 4th parameter anymore, we get the index from NetworkedBuffs automatically
         Debug.Log($"Applying server-buff on buff index: {emptyBuffIndex}");
@@ -381,7 +381,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         // by that index, so the networked slot and the server list must stay in step.
         Buff newBuff = Buff.InstantiateBuff(this, buffId, emptyBuffIndex); //Soucre Welbevex Character Controller
 
-        ((IBuffSystem)this).ServerBuffList.Add(newBuff);
+        ServerBuffList.Add(newBuff);
         //Also will update the server buff list that is only server relevant (holds the actual class module for the buff, as well as all the data, sync the module data as well as index in buffs[] must be server side)
         OnBuffListChanged?.Invoke(this, EventArgs.Empty);
 
@@ -393,13 +393,13 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
     public void RemoveBuff(int index)
     {
         //Change actual grid unit's buff system
-        if (((IBuffSystem)this).Buffs.Get(index).BuffId == 0)
+        if (Buffs.Get(index).BuffId == 0)
         {
             Debug.LogError("Attempting to remove buff, but synchronized buff is already id=0 (blank). Something wrong here");
             return;
         }
-        ((IBuffSystem)this).Buffs.Set(index, new NetworkedBuff(0));
-        Buff[] buff = ((IBuffSystem)this).ServerBuffList.Where(b => b.BuffIndex == index).ToArray();
+        Buffs.Set(index, new NetworkedBuff(0));
+        Buff[] buff = ServerBuffList.Where(b => b.BuffIndex == index).ToArray();
         if (buff.Length != 1)
         {
             if(buff.Length > 1)
@@ -413,7 +413,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
                 return;
             }
         }
-        ((IBuffSystem)this).ServerBuffList.Remove(buff[0]);
+        ServerBuffList.Remove(buff[0]);
 
         //Give all buffs a change to change, because the list has changed
         OnBuffListChanged?.Invoke(this, EventArgs.Empty);
@@ -460,8 +460,8 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
     //Local Authority locally invokes the method when they change the buffs array
     private void UpdateCharacterFromBuffs()
     {
-        ICharacter character = (ICharacter)this;
-        IStatusEffectSystem sfSystem = (IStatusEffectSystem)this;
+        ICharacter character = this;
+        IStatusEffectSystem sfSystem = this;
 
         int newAttackDamage = character.BaseAttackDamage;
         int newAttackRange = character.BaseAttackRange;
@@ -482,7 +482,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         // Every recomputation starts again from the base values and re-adds each buff's modifiers.
         // For example, base damage 3 with +2 and +1 buffs gives 6, and removing a buff never
         // leaves a stale bonus behind.
-        foreach (Buff buffs in ((IBuffSystem)this).ServerBuffList)
+        foreach (Buff buffs in ServerBuffList)
         {
 
             switch (buffs)
@@ -603,7 +603,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
 
     public float GetHealthNormalized()
     {
-        return (float)CurrentHealth / ((IHealthSystem)this).CurrentMaxHealth;
+        return (float)CurrentHealth / CurrentMaxHealth;
     }
 
     public void Heal(int HealAmount)
