@@ -197,8 +197,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         _lastVisibleEntry = EntryCount;
         _lastVisibleEncore = EncoreCount;
 
-        var renderers = transform.GetComponentsInChildren<Renderer>();
-        foreach (var r in renderers) {
+        foreach (var r in transform.GetComponentsInChildren<Renderer>()) {
             r.material.SetColor("_OutlineColor", characterColor);
         }
 
@@ -280,8 +279,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         //Instaniate to nothing on passed in status for ALL, setter & getter for curent Aura property, Instantiate an aura to this scripts child
         if (((IAuraSystem)this).HasAura())
         {
-            Aura aura = Aura.InstantiateAura(CurrentAuraId, this);
-            ((IAuraSystem)this).CurrentAura = aura;
+            ((IAuraSystem)this).CurrentAura = Aura.InstantiateAura(CurrentAuraId, this);
         }
     }
 
@@ -565,8 +563,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
             return;
         }
         CurrentHealth -= DamageTaken;
-        HealthEventArgs healthEventArgs = new HealthEventArgs();
-        OnHealthChange?.Invoke(this, healthEventArgs);
+        OnHealthChange?.Invoke(this, new HealthEventArgs());
         // At zero or below the character leaves the grid right away, but the death animation and
         // final despawn wait for FinalHurtAnimation or the animation-resolve event, both of which
         // read deathStatus.
@@ -617,8 +614,7 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         {
             CurrentHealth = CurrentMaxHealth;
         }
-        HealthEventArgs healthEventArgs = new HealthEventArgs();
-        OnHealthChange?.Invoke(this, healthEventArgs);
+        OnHealthChange?.Invoke(this, new HealthEventArgs());
     }
 
     //ANIMATOR WORK
