@@ -240,15 +240,15 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
     {
         // This mirrors the non-empty networked buff ids into the serialized buffs array each
         // frame, so they show in the inspector.
-        List<int> temp = new List<int>();
-        foreach(var y in Buffs)
+        List<int> buffIds = new List<int>();
+        foreach(var networkedBuff in Buffs)
         {
-            if(y.BuffId != 0)
+            if(networkedBuff.BuffId != 0)
             {
-                temp.Add(y.BuffId);
+                buffIds.Add(networkedBuff.BuffId);
             }
         }
-        buffs = temp.ToArray();
+        buffs = buffIds.ToArray();
     }
 
     private void UpdateUI_OnAnimationResolve(object o, EventArgs e)
@@ -480,10 +480,10 @@ public class WelbevexCharacterController : NetworkBehaviour, IHealthSystem, IFac
         // Every recomputation starts again from the base values and re-adds each buff's modifiers.
         // For example, base damage 3 with +2 and +1 buffs gives 6, and removing a buff never
         // leaves a stale bonus behind.
-        foreach (Buff buffs in ServerBuffList)
+        foreach (Buff buff in ServerBuffList)
         {
 
-            switch (buffs)
+            switch (buff)
             {
                 case AttackDamageBuff adbBuff:
                     newAttackDamage += adbBuff.AttackDamageModifier;
