@@ -265,7 +265,7 @@ public partial class FusionGameplayPlayerController : NetworkBehaviour, IFaction
         bool playerActionCounteredPlayer = false;
         int replenishStaminaModifier = 0;
 
-        foreach (Buff buff in ((IBuffSystem)this).ServerBuffList)
+        foreach (Buff buff in ServerBuffList)
         {
             switch (buff)
             {
@@ -310,7 +310,7 @@ public partial class FusionGameplayPlayerController : NetworkBehaviour, IFaction
         player.SpecialBlockedPlayer = isSpecialActionBlockedPlayer;
         player.PlayerActionBlockedPlayer = isPlayerActionBlockedPlayer;
         player.PlayerActionCounteredPlayer = playerActionCounteredPlayer;
-        ((IStaminaSystem)this).ReplenishStaminaModifier = replenishStaminaModifier;
+        ReplenishStaminaModifier = replenishStaminaModifier;
     }
 
     public ICardAction GetLocalPlayerCard(int handIndex)
