@@ -99,11 +99,8 @@ public class WelbevexInterface : MonoBehaviour
     private void UpdateBuffStatus()
     {
 
-        var unitBase = character as ICharacter;
-        var statusEffectSystem = character as IStatusEffectSystem;
-
         // Buffs or debuffs can push these stats below zero, so the label shows at least 0.
-        attackDamageValue.text = Mathf.Max(0,unitBase.AttackDamage).ToString();
-        attackRangeValue.text = Mathf.Max(0,unitBase.AttackRange).ToString();
+        attackDamageValue.text = Mathf.Max(0,character.AttackDamage).ToString();
+        attackRangeValue.text = Mathf.Max(0,character.AttackRange).ToString();
     }
 }
