@@ -15,7 +15,7 @@ public class Card_CurryRice : ICardAction
 
     private static readonly int card_cost = 0;
     
-    private static readonly string spotlightActionPrefabPath = System.IO.Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/curryrice");
+    private static readonly string curryRiceActionPrefabPath = System.IO.Path.Combine(Application.streamingAssetsPath, "AssetBundles/prefabs/curryrice");
 
     public static readonly int CURRY_RICE_STAMINA_GAIN = 1;
     public int CardId => card_id;
