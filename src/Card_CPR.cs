@@ -31,19 +31,19 @@ public class Card_CPR : ICardAction
 
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
-        // Despite the name, this lists every allied character, alive or not; nothing here checks
+        // This lists every allied character, alive or not; nothing here checks
         // health.
-        List<GridPosition> validDeadPositions = new List<GridPosition>();
+        List<GridPosition> validFriendlyPositions = new List<GridPosition>();
         List<GridPosition> charactersPositions = PathfindingController.Instance.FindAllCharactersPrimitive();
         foreach (GridPosition charactersPositionOfVitality in charactersPositions)
         {
             PathfindingController.UnitReferences unitReferences = PathfindingController.Instance.GetCharacterReferenceOnGridPositionPrimitive(charactersPositionOfVitality);
             if (unitReferences.FactionSystemReference == null || this.playerController.Faction == unitReferences.FactionSystemReference.Faction)
             {
-                validDeadPositions.Add(charactersPositionOfVitality);
+                validFriendlyPositions.Add(charactersPositionOfVitality);
             }
         }
-        return validDeadPositions;
+        return validFriendlyPositions;
     }
 
     public bool ValidateAction(GridPosition[] targetPositions)
