@@ -131,10 +131,10 @@ public class Card_Coffee : ICardAction
     {
         CardModel cardModel = CardModel.GetCardData(card_id);
         
-        GameObject dimsumProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[0].GetWorldPosition(border:2), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
+        GameObject coffeeProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[0].GetWorldPosition(border:2), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
         // The first proxy's duration drives the timing for all proxies, which are assumed to share
         // one length.
-        float animDuration = dimsumProxyPrefab.GetComponent<Coffee_ActionController>().GetActionDuration();
+        float animDuration = coffeeProxyPrefab.GetComponent<Coffee_ActionController>().GetActionDuration();
         
         if (positions.Length > 1)
         {
