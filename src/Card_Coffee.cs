@@ -131,7 +131,7 @@ public class Card_Coffee : ICardAction
     {
         CardModel cardModel = CardModel.GetCardData(card_id);
         
-        GameObject coffeeProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[0].GetWorldPosition(border:2), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
+        GameObject coffeeProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[0].GetWorldPosition(border:GridMakerConstants.cellSize), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
         // The first proxy's duration drives the timing for all proxies, which are assumed to share
         // one length.
         float animDuration = coffeeProxyPrefab.GetComponent<Coffee_ActionController>().GetActionDuration();
@@ -140,7 +140,7 @@ public class Card_Coffee : ICardAction
         {
             for (int i = 1; i < positions.Length; i++)
             {
-                MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[i].GetWorldPosition(border:2), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
+                MainGameplayController.Instance.SpawnUnsycProxyPrefab(positions[i].GetWorldPosition(border:GridMakerConstants.cellSize), Quaternion.Euler(90, 0 , 0), cardModel.AnimationAssetBundle);
             }
         }
         

@@ -107,7 +107,7 @@ public class Card_DimSum : ICardAction
         
         // The effect prefab comes from the card's data entry, so the bundle must exist for this
         // card id.
-        GameObject dimsumProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(border:2), Quaternion.Euler(0, 0, 0), cardModel.AnimationAssetBundle);
+        GameObject dimsumProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(border:GridMakerConstants.cellSize), Quaternion.Euler(0, 0, 0), cardModel.AnimationAssetBundle);
         // The proxy must carry a DimSum_ActionController or GetComponent returns null and this
         // throws.
         float animDuration = dimsumProxyPrefab.GetComponent<DimSum_ActionController>().GetActionDuration();

@@ -111,7 +111,7 @@ public class Card_Durian : ICardAction
     private IEnumerator Durian(GridPosition position, PathfindingController.UnitReferences unitReferences)
     {
         // Loads from a fixed path rather than from card data, unlike DimSum.
-        GameObject durianProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(border:2), Quaternion.Euler(0, 0, 0), durianActionPrefabPath);
+        GameObject durianProxyPrefab = MainGameplayController.Instance.SpawnUnsycProxyPrefab(position.GetWorldPosition(border:GridMakerConstants.cellSize), Quaternion.Euler(0, 0, 0), durianActionPrefabPath);
         // The durian proxy must carry a DimSum_ActionController, the same component type DimSum
         // uses, or this throws.
         float animDuration = durianProxyPrefab.GetComponent<DimSum_ActionController>().GetActionDuration();
