@@ -31,9 +31,7 @@ public class Card_DancerBasic : ICardAction
 
     public List<GridPosition> GetValidPositionsPrimitive(GridPositionFusion[] positionsSoFar)
     {
-        List<GridPosition> validPosition = PathfindingController.Instance.FindAllUnoccupiedCellsPrimitive();
-
-        return validPosition;
+        return PathfindingController.Instance.FindAllUnoccupiedCellsPrimitive();
     }
 
     public bool ValidateAction(GridPosition[] targetPositions)
