@@ -74,9 +74,7 @@ public partial class Projectile : NetworkBehaviour
                 Vector3 moveDir = targetPos - transform.position;
                 Quaternion newRotation = Quaternion.LookRotation(moveDir);
 
-                Vector3 normalized = moveDir.normalized;
-
-                transform.position += normalized * projectileSpeed * Time.deltaTime;
+                transform.position += moveDir.normalized * projectileSpeed * Time.deltaTime;
                 transform.rotation = newRotation;
             }
             else
