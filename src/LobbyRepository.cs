@@ -252,8 +252,7 @@ public class LobbyRepository : MonoBehaviour
         }
         // clients is already non-null here; GetAllClients is called again and reads the same
         // joinedLobby.
-        var ret = GetAllClients().Select(e => e.Id).ToList();
-        return ret;
+        return GetAllClients().Select(e => e.Id).ToList();
     }
 
     public List<Player> GetAllPlayers()
@@ -284,8 +283,7 @@ public class LobbyRepository : MonoBehaviour
         if(clients == null){
             return -1;
         }
-        int count = clients.Where(e => e.Data[PlayerDataObjectKey.ROLE].Value == "Player").ToList().Count;
-        return count;
+        return clients.Where(e => e.Data[PlayerDataObjectKey.ROLE].Value == "Player").ToList().Count;
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class LobbyUtil
     {
         // Every setting is stored as a public string, so numbers must be parsed back from text
         // when read.
-        var options = new CreateLobbyOptions()
+        return new CreateLobbyOptions()
         {
             IsPrivate = true,
             Player = player,
@@ -50,8 +50,6 @@ public class LobbyUtil
                 { LobbyDataObjectKey.SESSION_CODE, CreatePublicData(lobby.sessionCode) }
             }
         };
-
-        return options;
     }
 
     //Construct from String array manually, format {key pairs}, {values}
