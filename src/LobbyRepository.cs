@@ -300,11 +300,11 @@ public class LobbyRepository : MonoBehaviour
     /// </summary>
     public bool GetReadyStatus(String playerId)
     {
-        List<Player>? allPlayers = GetAllClients();
-        if(allPlayers == null){
+        List<Player>? allClients = GetAllClients();
+        if(allClients == null){
             return false;
         }
-        foreach(Player player in allPlayers){
+        foreach(Player player in allClients){
             if(player.Id == playerId)
             {
                 return player.Data[PlayerDataObjectKey.READY_STATUS].Value == "Ready";

@@ -212,8 +212,8 @@ public class LobbyRoomController : MonoBehaviour
         else
         {
             bool readyState = true;
-            List<Player> allPlayers = LobbyRepository.Instance.GetAllClients();
-            foreach (var player in allPlayers)
+            List<Player> allClients = LobbyRepository.Instance.GetAllClients();
+            foreach (var player in allClients)
             {
                 // Only the exact value "No" blocks readiness; any other value counts as ready.
                 if(player.Data[PlayerDataObjectKey.READY_STATUS].Value == "No")
