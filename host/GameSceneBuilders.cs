@@ -70,7 +70,7 @@ public static partial class SceneBuilders
         SceneNetworkObject<PathfindingController>("PathfindingController");
         Grid(v);
         MainGameplayController main = SceneNetworkObject<MainGameplayController>("MainGameplayController")
-            .Set("turnDuration", (float)StaticGameProperties.TURN_DURATION)
+            .Set("turnDuration", StaticGameProperties.TURN_DURATION)
             .Set("localPlayerTurn", v.localPlayerTurn)
             .Set("characterPrefab", CharacterPrefab())
             .Set("playerControllerPrefab", PlayerControllerPrefab(v))
@@ -443,7 +443,7 @@ public static partial class SceneBuilders
                 return $"{name} {me} stamina {controller.CurrentStamina}/{controller.MaxStamina} deck {controller.CurrentDeckSize} hand [{string.Join(", ", hand)}] units [{string.Join(", ", units)}]";
             case "rpc":
                 if (args.Count < 2) return usage;
-                object target = controller != null && FindMethod(controller, args[1]) != null ? controller : (object)main;
+                object target = controller != null && FindMethod(controller, args[1]) != null ? controller : main;
                 MethodInfo method = target == null ? null : FindMethod(target, args[1]);
                 if (method == null) return $"no method {args[1]}";
                 ParameterInfo[] parameters = method.GetParameters();
