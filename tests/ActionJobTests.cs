@@ -1,10 +1,10 @@
-// Job 9: character actions by clicks on the grid: select a unit (highlights), move, attack.
+// Character actions by clicks on the grid: select a unit (highlights), move, attack.
 using Xunit;
 
 public class ActionJobTests
 {
     [Fact]
-    public void Job9_SelectHighlightsMoveThenMeleeAttack()
+    public void SelectHighlightsMoveThenMeleeAttack()
     {
         Game.StartMatch();
         Game.Board((1, 1, 1, 7), (1, 5, 2, 7));

@@ -1,10 +1,10 @@
-// Job 10: the buff RPCs, buff recomputation, timed endings, blocks and counters.
+// The buff RPCs, buff recomputation, timed endings, blocks and counters.
 using Xunit;
 
 public class BuffJobTests
 {
     [Fact]
-    public void Job10_BuffRpc_SnaresUntilTheEndOfTheHoldersNextTurn_RemoveAllTakesSecrets()
+    public void BuffRpc_SnaresUntilTheEndOfTheHoldersNextTurn_RemoveAllTakesSecrets()
     {
         Game.StartMatch();
         Game.Board((2, 2, 1, 7), (2, 3, 2, 7));

@@ -1,4 +1,4 @@
-// Job 8: each of the 16 Card_ classes played from the hand by clicks; the server validates, pays stamina, the effect lands.
+// Each of the 16 Card_ classes played from the hand by clicks; the server validates, pays stamina, the effect lands.
 using System.Linq;
 using Xunit;
 
@@ -24,7 +24,7 @@ public class CardJobTests
     [InlineData(10007, "", "stamina", 6)]
     [InlineData(10011, "3_3", "cpr@3,3", 1)]
     [InlineData(10012, "3_3 3_4", "faction@3,3", 2)]
-    public void Job8_PlayCardFromHand(int cardId, string cells, string effect, int expected)
+    public void PlayCardFromHand(int cardId, string cells, string effect, int expected)
     {
         Game.StartMatch();
         Game.Board((3, 3, 1, 9), (5, 5, 1, 7), (3, 4, 2, 9));

@@ -49,10 +49,10 @@ public static class Game
 
     public static string Screen() => Engine.Command("screen");
 
-    // ---- the game scene (tests-game) ----
+    // ---- the game scene ----
 
     /// <summary>
-    /// A 2-player match as the host plays it (job 5's path): the server session (--server), Alice hosts a lobby that Bob
+    /// A 2-player match as the host plays it: the server session (--server), Alice hosts a lobby that Bob
     /// joins, both ready, Alice starts the game (her client joins as player 1), Bob's machine joins as player 2. With
     /// bobReady Bob is ready (Alice's bench-warmer turn ends at once) and ends his bench-warmer turn: it is Alice's first
     /// card turn.

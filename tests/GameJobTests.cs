@@ -1,4 +1,4 @@
-// Job tests for the game scene (jobs 6, 7, 11, 12, 13, 15): a match as the host plays it, driven by typed commands.
+// Tests for the game scene: a match as the host plays it, driven by typed commands.
 using System.Linq;
 using Fusion;
 using UnityEngine;
@@ -7,7 +7,7 @@ using Xunit;
 public class GameJobTests
 {
     [Fact]
-    public void Job6_SetUp_PlayersOnTheirCells_ReadyCheck_BenchWarmerRound()
+    public void SetUp_PlayersOnTheirCells_ReadyCheck_BenchWarmerRound()
     {
         Game.StartMatch(bobReady: false);
         Assert.Empty(Game.Units());   // Bob is not ready: the game waits
@@ -30,7 +30,7 @@ public class GameJobTests
     }
 
     [Fact]
-    public void Job7_EndTurnButton_PassesTheTurn_StaminaAndDrawsFollowTheRules()
+    public void EndTurnButton_PassesTheTurn_StaminaAndDrawsFollowTheRules()
     {
         Game.StartMatch();
         Assert.Equal((3, 3, 4), (Game.Me.CurrentStamina, Game.Me.MaxStamina, Game.Me.PlayerHand.Count(id => id != 0)));
@@ -43,7 +43,7 @@ public class GameJobTests
     }
 
     [Fact]
-    public void Job11_Hud_ShowsTurnTimerStaminaHandPlayersToast_TabHidesIt()
+    public void Hud_ShowsTurnTimerStaminaHandPlayersToast_TabHidesIt()
     {
         Game.StartMatch();
         string screen = Game.Screen();
@@ -64,7 +64,7 @@ public class GameJobTests
     }
 
     [Fact]
-    public void Job12_Camera_PlacedOverTheGrid_RightDragPansWithinLimits()
+    public void Camera_PlacedOverTheGrid_RightDragPansWithinLimits()
     {
         Game.StartMatch();
         Transform camera = Camera.main.transform;
@@ -76,7 +76,7 @@ public class GameJobTests
     }
 
     [Fact]
-    public void Job13_HostConsole_SpawnsAUnit_UTogglesTheLog_LeaveShutsTheRunnerDown()
+    public void HostConsole_SpawnsAUnit_UTogglesTheLog_LeaveShutsTheRunnerDown()
     {
         Game.StartMatch();
         Game.Board((0, 0, 1, 7));   // no random bench unit on the cell
@@ -93,7 +93,7 @@ public class GameJobTests
     }
 
     [Fact]
-    public void Job15_TestingScene_HostSessionLoadsTestingMain_SpawnPlacesUnits()
+    public void TestingScene_HostSessionLoadsTestingMain_SpawnPlacesUnits()
     {
         Game.Start("testingStaging");
         Game.Do("wait 0.1");

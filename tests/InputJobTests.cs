@@ -1,4 +1,4 @@
-// Job 16: the client's input each tick (FusionClientInputs -> NetworkInputData), read as a networked object of the player reads it.
+// The client's input each tick (FusionClientInputs -> NetworkInputData), read as a networked object of the player reads it.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -37,7 +37,7 @@ public class InputJobTests
     }
 
     [Fact]
-    public void Job16_HeldKeyReachesTheTickInput()
+    public void HeldKeyReachesTheTickInput()
     {
         InputProbe probe = Probe();
 

@@ -1,4 +1,4 @@
-// Jobs 2-5: lobby menu, lobby settings and map list, lobby room, starting a match.
+// Lobby menu, lobby settings and map list, lobby room, starting a match.
 using System.IO;
 using System.Linq;
 using Fusion;
@@ -42,10 +42,10 @@ public class LobbyJobTests
         return Member("lobby host Hana");
     }
 
-    // ---- job 2: lobby menu ----
+    // ---- lobby menu ----
 
     [Fact]
-    public void Job2_GoodCodeJoinsAsPlayerWhileSeatsRemain()
+    public void GoodCodeJoinsAsPlayerWhileSeatsRemain()
     {
         string code = CarolInMenuAndHanaHosts();
         var log = new StringWriter();
@@ -97,10 +97,10 @@ public class LobbyJobTests
         Assert.Equal("", log.ToString());   // never asked the service (an unknown code logs "Lobby not found")
     }
 
-    // ---- job 3: lobby settings and map list ----
+    // ---- lobby settings and map list ----
 
     [Fact]
-    public void Job3_SettingsCreateLobbyAndMapListPicksMap()
+    public void SettingsCreateLobbyAndMapListPicksMap()
     {
         string dir = Directory.CreateTempSubdirectory("game-test").FullName;
         Game.Start("gridMaker", dir);
@@ -155,10 +155,10 @@ public class LobbyJobTests
         Assert.Contains("HostButtonText: \"Host\"", screen);
     }
 
-    // ---- job 4: lobby room ----
+    // ---- lobby room ----
 
     [Fact]
-    public void Job4_RoomShowsMembersReadyAndSwitchesSide()
+    public void RoomShowsMembersReadyAndSwitchesSide()
     {
         HostLobby("Alice");
         Member($"lobby join Bob {LobbyRepository.Instance.GetLobbyCode()} Spectator");
@@ -257,10 +257,10 @@ public class LobbyJobTests
         Assert.Equal("scene menu", Scene());
     }
 
-    // ---- job 5: start a match ----
+    // ---- start a match ----
 
     [Fact]
-    public void Job5_HostStartsSessionPublishesCodeAndGameOpens()
+    public void HostStartsSessionPublishesCodeAndGameOpens()
     {
         HostLobby("Alice", server: true);
         Member("lobby join Bob");

@@ -1,4 +1,4 @@
-// Job 14: the map editor (new map, resize, walls by clicking, clear, publish, save, edit, delete, list).
+// The map editor (new map, resize, walls by clicking, clear, publish, save, edit, delete, list).
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -11,7 +11,7 @@ public class MapJobTests
     static bool Shown(string name) => Engine.Find(name) != null;
 
     [Fact]
-    public void Job14_PublishedMapSurvivesRestartAndLoadsForEditing()
+    public void PublishedMapSurvivesRestartAndLoadsForEditing()
     {
         string dir = NewDir();
         Game.Start("gridMaker", dir);

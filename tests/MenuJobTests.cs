@@ -1,4 +1,4 @@
-// Job 1: name and main menu (enter the lobby menu, quick start, quit).
+// Name and main menu (enter the lobby menu, quick start, quit).
 using System.IO;
 using System.Linq;
 using Fusion;
@@ -10,7 +10,7 @@ public class MenuJobTests
     static string Scene() => Game.Screen().Split('\n')[0];
 
     [Fact]
-    public void Job1_TypedNameIsKeptAndOpensLobbyMenu()
+    public void TypedNameIsKeptAndOpensLobbyMenu()
     {
         string dir = Directory.CreateTempSubdirectory("game-test").FullName;
         Game.Start("menu", dir);

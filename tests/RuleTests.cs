@@ -1,4 +1,4 @@
-// The rules, branches and error paths jobs 6-13 rest on, grouped: turns, card validation, actions, buffs, HUD.
+// The rules, branches and error paths the match rests on, grouped: turns, card validation, actions, buffs, HUD.
 using System.Linq;
 using Fusion;
 using UnityEngine;
