@@ -59,7 +59,7 @@ public static class Game
     /// </summary>
     public static void StartMatch(bool bobReady = true)
     {
-        LobbyJobTests.HostLobby("Alice", server: true);
+        LobbyTests.HostLobby("Alice", server: true);
         Do("lobby join Bob", "lobby Bob ready", "click ReadyButton", "wait 1.1", "click StartGameButton", "remote join Bob", "wait 0.1");
         if (bobReady) Do("remote Bob ready", "remote Bob endturn", "wait 3");
     }

@@ -5,7 +5,7 @@ using Fusion;
 using UnityEngine;
 using Xunit;
 
-public class MenuJobTests
+public class MenuTests
 {
     static string Scene() => Game.Screen().Split('\n')[0];
 
@@ -59,7 +59,7 @@ public class MenuJobTests
         Game.Do("type PlayerNameField Alice", "click QuickStartButton", "wait 0.1");
 
         Assert.Equal("scene game", Scene());
-        Assert.Equal(NetworkRunner.Instances.Single(r => r.IsServer).SessionInfo.Name, LobbyJobTests.Data(LobbyDataObjectKey.SESSION_CODE));
+        Assert.Equal(NetworkRunner.Instances.Single(r => r.IsServer).SessionInfo.Name, LobbyTests.Data(LobbyDataObjectKey.SESSION_CODE));
         Assert.Equal("Alice", FusionStagingServerController.Instance.GetPlayerListMap().Values.Single().PlayerName.Value);
     }
 }

@@ -1,7 +1,7 @@
 // Character actions by clicks on the grid: select a unit (highlights), move, attack.
 using Xunit;
 
-public class ActionJobTests
+public class ActionTests
 {
     [Fact]
     public void SelectHighlightsMoveThenMeleeAttack()

@@ -2,7 +2,7 @@
 using System.Linq;
 using Xunit;
 
-public class CardJobTests
+public class CardTests
 {
     /// <summary>
     /// Board: player 1's Expert Dancer at (3,3) down to 1 health, player 1's Basic Dancer at (5,5), Bob's Expert Dancer

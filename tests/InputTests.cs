@@ -18,7 +18,7 @@ public class InputProbe : DispatchProxy
     }
 }
 
-public class InputJobTests
+public class InputTests
 {
     /// <summary>The testing scene's host session with a probe among its runner's callbacks.</summary>
     static InputProbe Probe()

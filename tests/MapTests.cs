@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class MapJobTests
+public class MapTests
 {
     static string NewDir() => Directory.CreateTempSubdirectory("game-test").FullName;
 

@@ -1,7 +1,7 @@
 // The buff RPCs, buff recomputation, timed endings, blocks and counters.
 using Xunit;
 
-public class BuffJobTests
+public class BuffTests
 {
     [Fact]
     public void BuffRpc_SnaresUntilTheEndOfTheHoldersNextTurn_RemoveAllTakesSecrets()

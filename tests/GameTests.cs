@@ -4,7 +4,7 @@ using Fusion;
 using UnityEngine;
 using Xunit;
 
-public class GameJobTests
+public class GameTests
 {
     [Fact]
     public void SetUp_PlayersOnTheirCells_ReadyCheck_BenchWarmerRound()

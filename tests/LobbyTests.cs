@@ -8,7 +8,7 @@ using Unity.Services.Lobbies.Models;
 using UnityEngine;
 using Xunit;
 
-public class LobbyJobTests
+public class LobbyTests
 {
     /// <summary>Name typed in the menu, then lobby menu, Host, settings (4 seats), Host: the lobby room of a new lobby.</summary>
     internal static void HostLobby(string name, bool server = false)
