@@ -5,8 +5,5 @@ public static class GameScenes
 {
     public const int gameStaging = 5;
     public const int game = 6;
-    /// <summary>
-    /// TestingStagingController starts its host session with this index written out as 9.
-    /// </summary>
     public const int testingMain = 9;
 }
