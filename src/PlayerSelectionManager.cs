@@ -61,18 +61,18 @@ public class PlayerSelectionManager : MonoBehaviour
         }
         // The shared variables are written only when their value differs, because each write
         // broadcasts to the UI.
-        var prevHasSelection = playerSelection.HasSelection();
-        if (prevHasSelection != hasSelection.Value)
+        var currentHasSelection = playerSelection.HasSelection();
+        if (currentHasSelection != hasSelection.Value)
         {
             hasSelection.Value = playerSelection.HasSelection();
         }
-        var prevSelected = playerSelection.GetCurrentSelectedCharacterGameObject();
-        if (prevSelected != selectedUnitGamObject.Value)
+        var currentSelected = playerSelection.GetCurrentSelectedCharacterGameObject();
+        if (currentSelected != selectedUnitGamObject.Value)
         {
             selectedUnitGamObject.Value = playerSelection.GetCurrentSelectedCharacterGameObject();
         }
-        var prevCardIndex = playerSelection.GetCurrentSelectedCard();
-        if (prevCardIndex != selectedCardIndex.Value)
+        var currentCardIndex = playerSelection.GetCurrentSelectedCard();
+        if (currentCardIndex != selectedCardIndex.Value)
         {
             selectedCardIndex.Value = playerSelection.GetCurrentSelectedCard();
         }
